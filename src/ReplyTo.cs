@@ -1,0 +1,8 @@
+namespace Portals.Models
+{
+    public class ReplyTo
+    {
+        public string email { get; set; }
+        public string name { get; set; }
+    }
+}
