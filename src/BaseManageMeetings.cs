@@ -4,8 +4,7 @@ using System.Linq;
 using DAL;
 using System.Data.Entity;
 using Models;
-using System.Runtime.Remoting.Contexts;
-using ManageData;
+using static Portals.Models.ManageData;
 
 namespace Portals.Models
 {
@@ -17,10 +16,10 @@ namespace Portals.Models
         protected IUnitOfWork<EMOJIAnswer> _unitOfWorkEMOJIAnswer;
         public BaseManageMeetings()
         {
-            _unitOfWork = new UnitOfWork<Meeting>(new Entity(ManageData.ManageData.GetSqlConnectionString("Entity")), "");
-            _CanceledMeetingOccuranceunitOfWork = new UnitOfWork<CanceledMeetingOccurance>(new Entity(ManageData.ManageData.GetSqlConnectionString("Entity")), "");
-            _unitOfWorkParticpantMeeting = new UnitOfWork<MeetingUser>(new Entity(ManageData.ManageData.GetSqlConnectionString("Entity")), "");
-            _unitOfWorkEMOJIAnswer = new UnitOfWork<EMOJIAnswer>(new Entity(ManageData.ManageData.GetSqlConnectionString("Entity")), "");
+            _unitOfWork = new UnitOfWork<Meeting>(new Entity(ManageData.GetSqlConnectionString("Entity")), "");
+            _CanceledMeetingOccuranceunitOfWork = new UnitOfWork<CanceledMeetingOccurance>(new Entity(ManageData.GetSqlConnectionString("Entity")), "");
+            _unitOfWorkParticpantMeeting = new UnitOfWork<MeetingUser>(new Entity(ManageData.GetSqlConnectionString("Entity")), "");
+            _unitOfWorkEMOJIAnswer = new UnitOfWork<EMOJIAnswer>(new Entity(ManageData.GetSqlConnectionString("Entity")), "");
         }
         /// <summary>
         /// Closing puts "CLOSED" in formId and the link fields, so the null and empty formId checks
@@ -114,7 +113,7 @@ namespace Portals.Models
         {
             // A fresh context is used here, so the query does not see unsaved changes held by the
             // unit of work.
-            using (Entity entity = new Entity(ManageData.ManageData.GetSqlConnectionString("Entity")))
+            using (Entity entity = new Entity(ManageData.GetSqlConnectionString("Entity")))
                 return ((from meeting in entity.Meetings
                          join meetingUser in entity.MeetingUsers on meeting.Id equals meetingUser.MeetingId
                          where (meeting.StartDate >= Start && meeting.StartDate <= End) && (meetingUser.ParticipateId == ParticpantId)

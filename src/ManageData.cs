@@ -125,18 +125,18 @@ namespace Portals.Models
             var ExistingMeeting = new Meeting();
 
             // The organizer is not in EmailReception, so one is added before sizing. One recipient
-            // gives 2 and OneOnOne, 2 to 11 recipients give 3 to 12 and Large, and 12 or more
-            // recipients give 13 or more and AllTeam.
+            // gives 2 and OneToOne, 2 to 11 recipients give 3 to 12 and GroupMeeting, and 12 or more
+            // recipients give 13 or more and BigMeeting.
             switch (InvitiationObject.EmailReception.Count + 1)
             {
                 case int n when (n <= 2):
-                    ExistingMeeting.MeetingtypeId = (int)MeetingTypeEnum.OneOnOne;
+                    ExistingMeeting.MeetingtypeId = (int)MeetingTypeEnum.OneToOne;
                     break;
                 case int n when (n > 12):
-                    ExistingMeeting.MeetingtypeId = (int)MeetingTypeEnum.AllTeam;
+                    ExistingMeeting.MeetingtypeId = (int)MeetingTypeEnum.BigMeeting;
                     break;
                 default:
-                    ExistingMeeting.MeetingtypeId = (int)MeetingTypeEnum.Large;
+                    ExistingMeeting.MeetingtypeId = (int)MeetingTypeEnum.GroupMeeting;
                     break;
             }
 

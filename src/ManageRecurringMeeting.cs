@@ -333,7 +333,7 @@ namespace Portals.Models
 
             // The type comes from the participant count: 0 to 2 gives InDepth, 3 to 12 gives
             // Huddle, and 13 or more gives TownHall.
-            var meetingType = ParticipantsCount <= 2 ? MeetingTypeEnum.InDepth : ParticipantsCount <= 12 ? MeetingTypeEnum.Huddle : MeetingTypeEnum.TownHall;
+            var meetingType = ParticipantsCount <= 2 ? MeetingTypeEnum.OneToOne : ParticipantsCount <= 12 ? MeetingTypeEnum.GroupMeeting : MeetingTypeEnum.BigMeeting;
 
             // Now is kept as the UTC end only if the fallback below also fails to set it.
             fullEnddateUTC = DateTime.Now;

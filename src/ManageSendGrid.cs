@@ -97,11 +97,11 @@ namespace Portals.Models
         private string BuildLastMeetingOccuranceMetric(string Template)
         {
             var previousOccurance = this.GetLastOccurance(this.CampaginObject.Meeting);
-            // The last-meeting metric is shown only for recurring Meeting or SmallGroup types that
+            // The last-meeting metric is shown only for recurring BigMeeting or GroupMeeting types that
             // have a previous occurrence.
             if (this.CampaginObject.Meeting.RecurringMeeting.Value &&
-                (this.CampaginObject.Meeting.MeetingtypeId == (int)MeetingTypeEnum.Meeting ||
-                this.CampaginObject.Meeting.MeetingtypeId == (int)MeetingTypeEnum.SmallGroup)
+                (this.CampaginObject.Meeting.MeetingtypeId == (int)MeetingTypeEnum.BigMeeting ||
+                this.CampaginObject.Meeting.MeetingtypeId == (int)MeetingTypeEnum.GroupMeeting)
 
                 && previousOccurance != null)
             {
@@ -744,7 +744,7 @@ namespace Portals.Models
                 var FinalReportModel = this.GetFinalReportData(item.formId);
                 // With fewer than 2 submissions, or a small group that cannot send a report, only
                 // the "not enough responses" notice goes out.
-                if (FinalReportModel.SubmittedParticpant < 2 || (FinalReportModel.Meeting.MeetingType.Id == (int)MeetingTypeEnum.SmallGroup && !FinalReportModel.MeetingCanSendReport))
+                if (FinalReportModel.SubmittedParticpant < 2 || (FinalReportModel.Meeting.MeetingType.Id == (int)MeetingTypeEnum.GroupMeeting && !FinalReportModel.MeetingCanSendReport))
                 {
                     this.BuildNotice(FinalReportModel);
                 }

@@ -140,11 +140,11 @@ namespace Portals.Models
 
             string html = string.Empty;
        
-            string WrapupComplationRate =  model.MeetingCompletion;
+            string WrapupComplationRate =  model.MeetingCompletion.ToString();
             // -1 marks too few responses. The '%' is added here because this row's format string
             // has none.
             string MeetingStartOnTime = model.overallMeetingStartOnTime == Decimal.MinusOne?"Not Enough Response": model.overallMeetingStartOnTime.ToString()+"%";
-            string  MeetingIsEffective = model.overallGetTheyNeed;
+            string  MeetingIsEffective = model.overallGetTheyNeed.ToString();
             IEnumerable<string> getTheyNeedList = model.ScoresParticpant.Where(c => !string.IsNullOrEmpty(c.MeetingFeelingAnswer)).Select(c => c.MeetingFeelingAnswer);
             List<string> eomoji2 = string.Join(";", getTheyNeedList).Split(';').GroupBy(c => c).OrderByDescending(c => c.Count()).Select(c => c.Key).Take(2).ToList();
 
