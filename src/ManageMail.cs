@@ -40,7 +40,7 @@ namespace Portals.Models
             {
                 using (var client = new MailKit.Net.Imap.ImapClient())
                 {
-                    client.Connect("outlook.office365.com", 993, MailKit.Security.SecureSocketOptions.SslOnConnect);
+                    client.Connect(Configuration.Instance["IMAP_HOST"], int.Parse(Configuration.Instance["IMAP_PORT"]), MailKit.Security.SecureSocketOptions.SslOnConnect);
 
                     client.Authenticate(SYSMAIL, PASS);
 

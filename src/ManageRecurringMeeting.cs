@@ -124,7 +124,7 @@ namespace Portals.Models
                     {
                         // A date is skipped if that occurrence was cancelled or a meeting of the
                         // series already starts on it. This lets repeated runs avoid duplicates.
-                        var criteria = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate);
+                        var criteria = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
                         var existedMeeting = _unitOfWork.DoWork.IsExist(c => c.MeetingID == OriginalMeeting.MeetingID && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
                         if (!criteria && !existedMeeting)
                         {
@@ -177,7 +177,7 @@ namespace Portals.Models
                     var AllDays = GetDates(StartDate, Endday, Days).Where(c => c <= recurring.UntilDate);
                     foreach (DateTime MeetingDate in AllDays)
                     {
-                        var criteria = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate);
+                        var criteria = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
                         var existedMeeting = _unitOfWork.DoWork.IsExist(c => c.MeetingID == OriginalMeeting.MeetingID && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
                         var isExisted = Days.Contains(MeetingDate.DayOfWeek.ToString()) || recurring.ByDay.Contains(MeetingDate.DayOfWeek.ToString());
                         if (!criteria && !existedMeeting && isExisted)

@@ -601,10 +601,8 @@ namespace Portals.Models
         {
             string subject = $"STRETCH Notice – {FinalReportModel.Meeting.Subject} – Not Enough Completed STRETCH Meeting Wrap-Ups";
             string finalPreparedHtmlTemplate = Configuration.Instance["NO_ENOUGH_RESPONSE_HTML_TEMPLATE"];
-            // meetingObject comes from the field here, not from FinalReportModel, so it reflects
-            // the last Build call or a new Meeting. A null flag is treated as few, because of the
-            // "?? true".
-            this.streak.Build(FinalReportModel.ScoresParticpant, !this.meetingObject.isFewParticpants ?? true);
+            // A null flag is treated as a group meeting, because of the "?? true".
+            this.streak.Build(FinalReportModel.ScoresParticpant, !FinalReportModel.Meeting.isFewParticpants ?? true);
             foreach (var user in FinalReportModel.TotalParticpant.Where(c => c.IsValid() && c.ReportNoticeNotify))
             {
                 var tags = this.GetTags(FinalReportModel.Meeting, FinalReportModel.TotalParticpant.Count);

@@ -133,6 +133,7 @@ namespace Portals.Models
                 Content = fields.recognizeMySelf(_Participant.Id);
                 Content = fields.checkOrganizer(_Participant.Id);
                 Content = fields.WhoIRecognizedMost(_Participant.Id);
+                Content = fields.PutMyLike(_Participant.Id);
                 Content = GetMagicWandByEmoji(Content, _Participant.Id);
                 Content = QuickStats(Content);
             }

@@ -28,7 +28,7 @@ namespace Portals.Models
         {
             TypeFormModelResult model = null;
 
-            var client = new RestClient("https://api.typeform.com/forms");
+            var client = new RestClient($"{Configuration.Instance["TYPEFORM_API_URL"]}/forms");
             // These ServicePointManager settings are process-wide and affect every outgoing HTTP
             // connection in the app domain, not just this client.
             ServicePointManager.Expect100Continue = true;
@@ -53,7 +53,7 @@ namespace Portals.Models
             // One-to-one meetings get a separate hook URL from configuration so their responses
             // reach a different handler.
             var url = is1_1Meeting? Configuration.Instance["1_TYPEFORM_HOOK_URL"]:Configuration.Instance["TYPEFORM_HOOK_URL"];
-            var client = new RestClient($"https://api.typeform.com/forms/{formId}/webhooks/WEBHooK");
+            var client = new RestClient($"{Configuration.Instance["TYPEFORM_API_URL"]}/forms/{formId}/webhooks/WEBHooK");
             ServicePointManager.Expect100Continue = true;
             ServicePointManager.DefaultConnectionLimit = 9999;
             client.Timeout = -1;
@@ -89,7 +89,7 @@ namespace Portals.Models
         /// </summary>
         public static dynamic GetFormsByWorkspaceId(string wsId)
         {
-            var client = new RestClient($"https://api.typeform.com/forms?page_size=200&workspace_id={wsId}");
+            var client = new RestClient($"{Configuration.Instance["TYPEFORM_API_URL"]}/forms?page_size=200&workspace_id={wsId}");
             client.Timeout = -1;
             var request = new RestRequest(Method.GET);
             request.AddHeader("Content-Type", "application/json");
@@ -110,7 +110,7 @@ namespace Portals.Models
         }
         public static void DeleteTypeForm(string formId)
         {
-            var client = new RestClient($"https://api.typeform.com/forms/{formId}");
+            var client = new RestClient($"{Configuration.Instance["TYPEFORM_API_URL"]}/forms/{formId}");
             client.Timeout = -1;
             var request = new RestRequest(Method.DELETE);
             request.AddHeader("Content-Type", "application/json");
@@ -135,7 +135,7 @@ namespace Portals.Models
                 // Throws if MeetingtypeId is null; the value must map to a MeetingTypeEnum member.
                 var expireminutes = ManageMeetings.MeetingTimeOut((MeetingTypeEnum)Meeting.MeetingtypeId.Value);
                 block = block.Replace("[EXPIREDMINUTES]", expireminutes.ToString());
-                var client = new RestClient($"https://api.typeform.com/forms/{Meeting.formId}");
+                var client = new RestClient($"{Configuration.Instance["TYPEFORM_API_URL"]}/forms/{Meeting.formId}");
                 client.Timeout = -1;
                 var request = new RestRequest(Method.PUT);
                 request.AddHeader("Content-Type", "application/json");
@@ -154,7 +154,7 @@ namespace Portals.Models
         {
             try
             {
-                var client = new RestClient($"https://api.typeform.com/forms/{formId}/responses");
+                var client = new RestClient($"{Configuration.Instance["TYPEFORM_API_URL"]}/forms/{formId}/responses");
                 client.Timeout = -1;
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("Content-Type", "application/json");

@@ -96,6 +96,14 @@ namespace Portals.Models.Tests
                 Assert.Equal("OCCURANCE", record.CanceledType);
                 Assert.Equal(Start.Date.AddDays(2), record.StartDate);
             }
+
+            // Rebuilding the series keeps the cancelled occurrence out.
+            new ManageData().SaveInvitation(WeeklyInvitation("Plan v3"), 5);
+            using (var db = Db())
+            {
+                Assert.Equal(5, db.Meetings.Count());
+                Assert.DoesNotContain(db.Meetings.ToList(), c => c.StartDate.Value.Date == Start.Date.AddDays(2));
+            }
         }
 
         [Fact]

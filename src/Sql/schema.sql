@@ -23,3 +23,10 @@ CREATE TABLE CanceledMeetingOccurance (Id INTEGER PRIMARY KEY AUTOINCREMENT, Mee
 CREATE TABLE RecurringMeeting (Id INTEGER PRIMARY KEY AUTOINCREMENT, MeetingId INTEGER, Frequancy TEXT, Interval INTEGER, Days TEXT,
   ByDay TEXT, Weeks TEXT, Months TEXT, ByMonthDay TEXT, UntilDate DATETIME);
 CREATE TABLE Settings (Id INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT NOT NULL UNIQUE, Value TEXT);
+-- The sign-in store (Portals.Models.ApplicationDbContext).
+CREATE TABLE Users (Id TEXT PRIMARY KEY, UserName TEXT NOT NULL, PasswordHash TEXT NOT NULL, Email TEXT NOT NULL,
+  FirstName TEXT NOT NULL, LastName TEXT NOT NULL, IsActive BIT NOT NULL, ProfilePicture TEXT);
+CREATE TABLE Permissions (Id TEXT PRIMARY KEY, Name TEXT, Description TEXT, PublicName TEXT, GroupName TEXT);
+CREATE TABLE Roles (Id INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT, Description TEXT, DefaultPage TEXT);
+CREATE TABLE UserPermissions (UserId TEXT NOT NULL REFERENCES Users (Id), PermissionId TEXT NOT NULL REFERENCES Permissions (Id),
+  ParentRoleId INTEGER NOT NULL REFERENCES Roles (Id), PRIMARY KEY (UserId, PermissionId));

@@ -172,7 +172,7 @@ namespace ManagmentLibrary.Repository.Helper
             // "Curious"'. Singular and plural wording depend on the tie count.
             var send = count > 1 ? "Over the past three months, the feelings I have reported the most in my Stretch Wrap-Ups have been " + m.Remove(1, 2) : "Over the past three months, the feeling I have reported the most in my Stretch Wrap-Ups has been " + m.Remove(1, 2); 
 
-            _content = _content.Replace("[FEELINGEMOJI]", count==0? "Over the past three months, the feeling I have reported the most in my Stretch Wrap-Ups has been 'There is no sentiment'"  : send);
+            _content = _content.Replace("[FEELINGEMOJI]", meeetingFellingSelected.Count == 0? "Over the past three months, the feeling I have reported the most in my Stretch Wrap-Ups has been 'There is no sentiment'"  : send);
 
             return _content;
         }
@@ -571,6 +571,8 @@ namespace ManagmentLibrary.Repository.Helper
                 }
 
             }
+            // Without any submitted wrap-up there is nobody to show either (a shown section has no markers left).
+            _content = _content.RemoveRange("[WHOIRECOGNIZEDMOSTSTART]", "[WHOIRECOGNIZEDMOSTEND]");
             return _content;
         }
        
