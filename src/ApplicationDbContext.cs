@@ -34,7 +34,5 @@ namespace Portals.Models
 
     public class UserRole
     {
-        public string UserId { get; set; }
-        public int RoleId { get; set; }
     }
 }
