@@ -43,9 +43,8 @@ namespace Portals.Models
             var meetings = _unitOfWork.DoWork.List(c => string.IsNullOrEmpty(c.formId) && !c.Status.Contains("CANCELLED") && c.isFewParticpants.HasValue);
             var canceledMeeting = _CanceledMeetingOccuranceunitOfWork.DoWork.List(c => DbFunctions.TruncateTime(c.StartDate) == DateTime.Today);
             // Any meeting with a cancelled occurrence starting today is skipped. The -5 lets the
-            // survey go out 5 minutes before the UTC end, but EnddateUTC is compared with local
-            // time, so a server not running on UTC shifts this window.
-            return meetings.Where(x => !canceledMeeting.Any(y => y.MeetingId == x.Id)).Where(c => c.EnddateUTC.Value.AddMinutes(-5) < DateTime.Now);
+            // survey go out 5 minutes before the UTC end, which is compared with the UTC time.
+            return meetings.Where(x => !canceledMeeting.Any(y => y.MeetingId == x.Id)).Where(c => c.EnddateUTC.Value.AddMinutes(-5) < DateTime.UtcNow);
         }
         /// <summary>
         /// A meeting is ready once its type's survey timeout has passed since the end. A type not
@@ -65,7 +64,7 @@ namespace Portals.Models
             // in memory after ToList.
             return _unitOfWork.DoWork.List(c =>
              c.finalcamaginId == null && c.formId != null)
-                 .ToList().Where(c => c.EnddateUTC.Value.AddMinutes(minute) < DateTime.Now && c.MeetingtypeId == (int)type).ToList();
+                 .ToList().Where(c => c.EnddateUTC.Value.AddMinutes(minute) < DateTime.UtcNow && c.MeetingtypeId == (int)type).ToList();
 
         }
         public List<ReminderModel> GetMeetingApprochReminder()
@@ -89,7 +88,7 @@ namespace Portals.Models
                 // listed from 10:30 until 11:00.
                 var meetings = _unitOfWork.DoWork.List(c =>
                   c.finalcamaginId == null && c.formId != null)
-                  .ToList().Where(c => !c.Status.Contains("CANCELLED") && c.EnddateUTC.Value.AddMinutes(reminderMinutes) < DateTime.Now && c.EnddateUTC.Value.AddMinutes(MaximumMinuteToCloseSurvey) > DateTime.Now && c.MeetingtypeId == (int)meetingtype).ToList();
+                  .ToList().Where(c => !c.Status.Contains("CANCELLED") && c.EnddateUTC.Value.AddMinutes(reminderMinutes) < DateTime.UtcNow && c.EnddateUTC.Value.AddMinutes(MaximumMinuteToCloseSurvey) > DateTime.UtcNow && c.MeetingtypeId == (int)meetingtype).ToList();
 
                 if (meetings.Any())
                 {
@@ -129,12 +128,12 @@ namespace Portals.Models
             {
 
 
-                // The earlier occurrence is chosen by the list's order, not by sorting on start
-                // date. Errors are swallowed and give null.
+                // The earlier occurrence is the latest by start date. Errors are swallowed and
+                // give null.
                 var OldOccurances = _unitOfWork.DoWork.List(c => (c.Id != meeting.Id) && (c.MeetingID == meeting.MeetingID) && (c.StartDate.Value < meeting.StartDate));
                 if (OldOccurances.Count() > 0)
                 {
-                    Targetmeeting = OldOccurances.LastOrDefault();
+                    Targetmeeting = OldOccurances.OrderBy(c => c.StartDate).LastOrDefault();
                 }
                 return Targetmeeting;
             }
@@ -155,7 +154,7 @@ namespace Portals.Models
                 var OldOccurances = _unitOfWork.DoWork.List(c => (c.Id != meeting.Id) && (c.MeetingID == meeting.MeetingID) && (c.StartDate < meeting.StartDate));
                 if (OldOccurances.Count() > 0)
                 {
-                    var targetoccurance = OldOccurances.LastOrDefault();
+                    var targetoccurance = OldOccurances.OrderBy(c => c.StartDate).LastOrDefault();
                     users = _unitOfWorkParticpantMeeting.DoWork.List(c => c.MeetingId == targetoccurance.Id).ToList();
                 }
             }
@@ -181,7 +180,7 @@ namespace Portals.Models
             int meetingId = Meetingresult.Id;
             // Participants are cleared only while the meeting has not ended yet, so past meetings
             // keep their recorded attendance while the current lists are still added below.
-            if (InvitiationObject.EndDateUTC > DateTime.Now)
+            if (InvitiationObject.EndDateUTC > DateTime.UtcNow)
             {
                 particpantSvc.RemoveAllParticpantFromMeeting(Meetingresult.Id);
             }
@@ -191,7 +190,7 @@ namespace Portals.Models
             recurringManage.Save(InvitiationObject, Meetingresult.Id);
             // Meetings that ended before today are closed right after saving, so they are never
             // picked for a survey.
-            if (Meetingresult.EnddateUTC < DateTime.Today)
+            if (Meetingresult.EnddateUTC < DateTime.UtcNow.Date)
             {
                 CloseMeeting(meetingId);
             }
@@ -250,10 +249,9 @@ namespace Portals.Models
                 {
                     int IdMeeting = (int)LastOccurance.Id;
                     RegisterCancellationMeeting(InvitiationObject, IdMeeting);
-                    // This compares only the date part of the stored start with
-                    // CanceledOccuranceStartDate, so a cancelled date that carries a time of day
-                    // never matches.
-                    var toBcanceld = List.FirstOrDefault(c => c.StartDate.Value.Date == InvitiationObject.CanceledOccuranceStartDate);
+                    // This compares only the date parts of the stored start and of
+                    // CanceledOccuranceStartDate.
+                    var toBcanceld = List.FirstOrDefault(c => c.StartDate.Value.Date == InvitiationObject.CanceledOccuranceStartDate.Date);
                     if (toBcanceld != null)
                     {
                         // An occurrence other than the target is marked CANCELLED, while the
@@ -384,14 +382,12 @@ namespace Portals.Models
             _unitOfWork.SaveResult();
         }
 
-        /// <summary>
-        /// The EMOJIAnswer unit of work is not released here.
-        /// </summary>
         public void Dispose()
         {
             _unitOfWork.Dispose();
             _unitOfWorkParticpantMeeting.Dispose();
             _CanceledMeetingOccuranceunitOfWork.Dispose();
+            _unitOfWorkEMOJIAnswer.Dispose();
         }
     }
 }

@@ -81,7 +81,7 @@ namespace Portals.Models
             // Participants are rebuilt from the invite only while the meeting has not ended. For a
             // past meeting the existing rows, and the survey answers on them, are kept and the
             // registrations below only add missing people.
-            if (InvitiationObject.EndDateUTC > DateTime.Now)
+            if (InvitiationObject.EndDateUTC > DateTime.UtcNow)
             {
                 ParticpantManager.RemoveAllParticpantFromMeeting(RegisteredMeeting.Id);
             }
@@ -93,7 +93,7 @@ namespace Portals.Models
             ManageRecurringMeeting ReccuringMeeting = new ManageRecurringMeeting();
             ReccuringMeeting.Save(InvitiationObject, RegisteredMeeting.Id);
             //Cloase Meeting 
-            if (RegisteredMeeting.EnddateUTC < DateTime.Today)
+            if (RegisteredMeeting.EnddateUTC < DateTime.UtcNow.Date)
             {
                 CloseMeeting(MeetingId);
             }
@@ -175,7 +175,7 @@ namespace Portals.Models
                 {
                     RegisterCancellationMeeting(InvitiationObject, ExistingMeeting.Id);
                     //Cancel meeting Occurance
-                    var meetingToCancel = MeetingInstances.FirstOrDefault(c => c.StartDate.Value.Date == InvitiationObject.CanceledOccuranceStartDate);
+                    var meetingToCancel = MeetingInstances.FirstOrDefault(c => c.StartDate.Value.Date == InvitiationObject.CanceledOccuranceStartDate.Date);
                     if (meetingToCancel != null)
                     {
                         // A cancelled instance other than the anchor is marked CANCELLED. When the
@@ -676,6 +676,7 @@ namespace Portals.Models
             Entity e = new Entity(GetSqlConnectionString("Entity"));
             // The setting must exist, because Value is read from the result without a null check.
             var settingRow = e.Settings.FirstOrDefault(c => c.Name == setting);
+            e.Dispose();
             GC.Collect();
             return settingRow.Value;
         }
@@ -686,6 +687,7 @@ namespace Portals.Models
             DAL.UnitOfWork<Log> Log = new DAL.UnitOfWork<Log>(new Entity(GetSqlConnectionString("Entity")), "");
             Log.DoWork.Add(new Log() { LogDate = DateTime.Now, Text = text });
             Log.SaveResult();
+            Log.Dispose();
             GC.Collect();
         }
 
@@ -696,6 +698,8 @@ namespace Portals.Models
             _ParticipateMeetingunitOfWork.Dispose();
             _RecurrenceMeetingunitOfWork.Dispose();
             _CanceledMeetingOccuranceunitOfWork.Dispose();
+            _MeetingTypeunitOfWork.Dispose();
+            _EmojisunitOfWork.Dispose();
         }
     }
 }

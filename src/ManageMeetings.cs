@@ -46,8 +46,9 @@ namespace Portals.Models
             Result.emojiAnswers = _unitOfWorkEMOJIAnswer.DoWork.List(c => c.MeetingId == Result.Meeting.Id).ToList();
 
             // This is the share of submitters who wrote a non-blank magic wand answer, rounded to
-            // a whole percent and kept as a string. For example, 2 of 5 gives "40".
-            var magicprencatage = Math.Round(((MeetingUsers.Where(c => c.MissingMeetingAnswer != null && c.MissingMeetingAnswer.Trim().Length > 0).Count()) / (double)MeetingUsers.Where(c => c.SubmitDate.HasValue).Count()) * 100).ToString();
+            // a whole percent and kept as a string. For example, 2 of 5 gives "40". With no
+            // submitter the divisor is 1, so the share is "0" rather than NaN.
+            var magicprencatage = Math.Round(((MeetingUsers.Where(c => c.MissingMeetingAnswer != null && c.MissingMeetingAnswer.Trim().Length > 0).Count()) / (double)Math.Max(1, MeetingUsers.Where(c => c.SubmitDate.HasValue).Count())) * 100).ToString();
 
             Result.HasMagicWand = MeetingUsers.Count(c => c.MissingMeetingAnswer != null) != 0;
 
@@ -350,7 +351,7 @@ namespace Portals.Models
 
             var TemplateTags = new Dictionary<string, string>()
             {
-                { "[MEETINGNAME]", meetingObject.Subject},
+                { "[MEETINGNAME]", WebUtility.HtmlEncode(meetingObject.Subject)},
                 { "[MEETINGORGANIZER]", meetingObject.Participate.Name},
                 { "[MEETINCLOSING]",meetingObject.EndDate.Value.AddMinutes(TimeOut).ToString("hh:mmtt") +"  "+meetingObject.timeZone},
                 { "[FORMID]", meetingObject.formId},
@@ -390,7 +391,7 @@ namespace Portals.Models
 
             var TemplateTags = new Dictionary<string, string>()
             {
-                { "[MEETINGNAME]", meetingObject.Subject},
+                { "[MEETINGNAME]", WebUtility.HtmlEncode(meetingObject.Subject)},
                 { "[MEETINGORGANIZER]", meetingObject.Participate.Name},
                 { "[MEETINCLOSING]",meetingObject.EndDate.Value.AddMinutes(TimeOut).ToString("hh:mm tt") +"  "+meetingObject.timeZone},
                 { "[FORMID]", meetingObject.formId},

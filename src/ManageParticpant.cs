@@ -33,11 +33,13 @@ namespace Portals.Models
         /// </summary>
         internal static void RegisterParticpant(int meetingId, MailAddress Addresses)
         {
-            IManageParticpant manageParticpant = new ManageParticpant();
-            if (!manageParticpant.IsUnsubscribe(Addresses.Address))
+            using (IManageParticpant manageParticpant = new ManageParticpant())
             {
-                var participate = manageParticpant.RegisterParticipate(Addresses);
-                manageParticpant.RegisterParticipateToMeeting(participate, meetingId, false, Addresses.Role);
+                if (!manageParticpant.IsUnsubscribe(Addresses.Address))
+                {
+                    var participate = manageParticpant.RegisterParticipate(Addresses);
+                    manageParticpant.RegisterParticipateToMeeting(participate, meetingId, false, Addresses.Role);
+                }
             }
         }
 
@@ -46,10 +48,12 @@ namespace Portals.Models
         /// </summary>
         internal static void RegisterParticpant(MailAddress Addresses)
         {
-            IManageParticpant manageParticpant = new ManageParticpant();
-            if (manageParticpant.IsUnsubscribe(Addresses.Address))
+            using (IManageParticpant manageParticpant = new ManageParticpant())
             {
-                manageParticpant.RegisterParticipate(Addresses);
+                if (!manageParticpant.IsUnsubscribe(Addresses.Address))
+                {
+                    manageParticpant.RegisterParticipate(Addresses);
+                }
             }
         }
     }

@@ -118,9 +118,9 @@ namespace Portals.Models
 
                     }
                     var AllDays = GetDates(StartDate, Endday, new string[0]);
-                    // One extra day is allowed past UntilDate, so an UntilDate carrying a time
-                    // still includes its own day.
-                    foreach (DateTime MeetingDate in AllDays.Where(c => c <= recurring.UntilDate.Value.AddDays(1)))
+                    // Only the date parts are compared, so an UntilDate carrying a time still
+                    // includes its own day and no later one.
+                    foreach (DateTime MeetingDate in AllDays.Where(c => c.Date <= recurring.UntilDate.Value.Date))
                     {
                         // A date is skipped if that occurrence was cancelled or a meeting of the
                         // series already starts on it. This lets repeated runs avoid duplicates.
@@ -210,7 +210,7 @@ namespace Portals.Models
             // Monthly occurrences are built only when StartDate falls on the same day of the month
             // as the original meeting. They are then created up to 12 months ahead, and only once
             // the original's UTC end date is today or earlier.
-            if (StartDate.Day == OriginalMeeting.StartDate.Value.Day)
+            if (StartDate.Day == OriginalMeeting?.StartDate.Value.Day)
             {
                 StartDate = StartDate < DateTime.Today ? DateTime.Today : StartDate;
                 var defaultDate = StartDate.AddMonths(12);

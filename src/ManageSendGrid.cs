@@ -44,6 +44,7 @@ namespace Portals.Models
             var date = this.meetingObject.StartDate.Value.ToString("MM/dd/yy");
 
             this.CampaginObject = resultModel;
+            this.SatisficationValue = 0;
             // The second argument is the negation of isFewParticpants.Value. A null value throws
             // here, before any email is sent.
             this.streak.Build(resultModel.ScoresParticpant, !this.meetingObject.isFewParticpants.Value);
@@ -85,7 +86,7 @@ namespace Portals.Models
             ManageData.WriteLog(string.Format("update finalcamaginId after sending final report : {0} and meeting id : {1}"
                 , resultModel.Meeting.finalcamaginId, resultModel.Meeting.Id));
             // SatisficationValue is set only for the finalReport template type. For other types it
-            // stays 0 and 0 is what gets stored.
+            // stays 0 from the start of Build and 0 is what gets stored.
             this.DataManagment.UpdateUserMeetingScores(this.SatisficationValue, resultModel.Meeting.Id);
             this.DataManagment.SaveTemplateInDB(resultModel.Meeting.Id, finalPreparedHtmlTemplate);
 
@@ -634,10 +635,12 @@ namespace Portals.Models
 
             // This selects meetings that ended in the last 10 seconds with no formId, meaning the
             // wrap-up was not sent. Because of the short window, each meeting is caught by roughly
-            // one run only if the scheduler runs about every 10 seconds.
+            // one run only if the scheduler runs about every 10 seconds. The UTC ends are compared
+            // with the UTC time.
+            var utcNow = DateTime.UtcNow;
             var _meetingsWarpupSent = _unitOfWork.DoWork.List(c =>
-                 EntityFunctions.AddSeconds(c.EnddateUTC.Value, 10) >= DateTime.Now &&
-                  c.EnddateUTC.Value <= DateTime.Now &&
+                 EntityFunctions.AddSeconds(c.EnddateUTC.Value, 10) >= utcNow &&
+                  c.EnddateUTC.Value <= utcNow &&
                   string.IsNullOrEmpty(c.formId)
                   && c.formId != "CLOSED").ToList();
 
@@ -647,8 +650,8 @@ namespace Portals.Models
                 // final report id. The extra 2 minutes past the 30-minute cutoff give one more
                 // pass after the cutoff.
                 foreach (var item in _unitOfWork.DoWork.List(c =>
-                    EntityFunctions.AddMinutes(c.EnddateUTC.Value, 32) >= DateTime.Now &&
-                        c.EnddateUTC.Value <= DateTime.Now &&
+                    EntityFunctions.AddMinutes(c.EnddateUTC.Value, 32) >= utcNow &&
+                        c.EnddateUTC.Value <= utcNow &&
                          c.finalcamaginId == null).ToList())
                 {
                     var AllParticipate = _unitOfWorkParticpantMeeting.DoWork.List(c => c.MeetingId == item.Id).ToList();
@@ -658,21 +661,20 @@ namespace Portals.Models
                     // When everyone submitted and 10 minutes have passed, staff are alerted and
                     // the meeting is marked as started.
                     if (AllParticipate.Where(c => c.SubmitDate.HasValue).Count()
-                        == AllParticipate.Count() && DateTime.Now > TenMinutesSinceEnded)
+                        == AllParticipate.Count() && utcNow > TenMinutesSinceEnded)
                     {
                         ManageData.WriteLog(string.Format("Notification final report meeting id: {0} and finalcamaginId {1} and allParticipate submited"
                             , item.Id, item.finalcamaginId));
                         this.SendMails(notificationConstList, item, true);
                         this.DataManagment.UpdateFinalSendGridAndClose(item.Id, (int)MeetingPortalEnums.started);
                     }
-                    else if (halfHourSinceEnded <= DateTime.Now)
+                    else if (halfHourSinceEnded <= utcNow)
                     {
 
                         ManageData.WriteLog(string.Format("Notification final report meeting id: {0} and finalcamaginId {1} after 30 mins"
                         , item.Id, item.finalcamaginId));
-                        // Exactly 12 participants, and 2 or fewer, match neither group, so no
-                        // alert is sent for them.
-                        if (AllParticipate.Count() > 2 && AllParticipate.Count() < 12)
+                        // 2 or fewer participants match neither group, so no alert is sent for them.
+                        if (AllParticipate.Count() > 2 && AllParticipate.Count() <= 12)
                         {
                             if (AllParticipate.Where(c => c.SubmitDate.HasValue).Count() > 2)
                             {

@@ -32,7 +32,7 @@ namespace Portals.Models
         public static string GetLastStreakValue(int particpateId, streaksType type)
         {
             ManageStreaks manageStreaks = new ManageStreaks();
-            return manageStreaks.GetLast(particpateId, type).Value.Value.ToString();
+            return (manageStreaks.GetLast(particpateId, type)?.Value ?? 0).ToString();
         }
 
         void AddRecognationStreaks(MeetingUser meetingParticpate)

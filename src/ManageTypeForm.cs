@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web;
 using Models;
 using DAL;
 using System.Data.Entity;
@@ -55,7 +56,10 @@ namespace Portals.Models
                         BuildTemplate(meetingObject, _Participants);
                     }
                 }
-                catch(Exception) { }
+                catch(Exception ex)
+                {
+                    ManageData.WriteLog("Error in survey Check of meeting " + meetingObject.Id + " : " + ex.Message);
+                }
             }
         }
 
@@ -119,7 +123,7 @@ namespace Portals.Models
             List<Participate> _Participants = _unitOfWorkParticpantMeeting.DoWork.
                List(c => c.MeetingId == mt.Id).Select(c => c.Participate).ToList();
             _Participants.Remove(_Participants.Find(c => c.Email == "meetings@mail.example"));
-            if (_Participants.Count < 0)
+            if (_Participants.Count <= 0)
             {
                 CloseMeeting(id);
                 return null;
@@ -128,15 +132,15 @@ namespace Portals.Models
             string participants=GetChoices(_Participants);
 
             Json = Json.Replace("<CHOICES>" , participants);
-            Json = Json.Replace("<TITLE>", string.IsNullOrEmpty(mt.Subject)? "Meeting" : mt.Subject);
+            Json = Json.Replace("<TITLE>", string.IsNullOrEmpty(mt.Subject)? "Meeting" : HttpUtility.JavaScriptStringEncode(mt.Subject));
 
             if (mt.isFewParticpants.Value)
             {
-                Json = Json.Replace("<MeetingInfo>", "It's time to wrap-up  the " + mt.Subject + ".");
+                Json = Json.Replace("<MeetingInfo>", "It's time to wrap-up  the " + HttpUtility.JavaScriptStringEncode(mt.Subject) + ".");
             }
             else
             {
-                Json = Json.Replace("<MeetingInfo>", "It's time to wrap-up  the " + mt.Subject + ".");
+                Json = Json.Replace("<MeetingInfo>", "It's time to wrap-up  the " + HttpUtility.JavaScriptStringEncode(mt.Subject) + ".");
                 if (_Participants.Count > 12)
                 {
                     Json = DeleteStringRange(Json, "[PARTICPANTQUESTIONSTART]", "[PARTICPANTQUESTIONEND]");

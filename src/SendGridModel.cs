@@ -163,7 +163,7 @@ namespace Portals.Models
 
             Content = Content.Replace("[MEETINGDATE]", meetingObject.StartDate.Value.ToString("MMMM dd, yyyy"));
             Content = Content.Replace("[MEETINGTIME]", meetingObject.StartDate.Value.ToString("hh:mmtt") +" ( "+meetingObject.timeZone+" )");
-            Content = Content.Replace("[MEETINGNAME]", meetingObject.Subject);
+            Content = Content.Replace("[MEETINGNAME]", WebUtility.HtmlEncode(meetingObject.Subject));
             to.Add(new To { email = _Participant.Email, name = _Participant.Name });
             subject = Subject;
             personalizations.Add(new Personalization(to));

@@ -114,13 +114,13 @@ namespace Portals.Models
 
         /// <summary>
         /// Returns "0" when the participant has no streak of that type. The manager created here is
-        /// never disposed, so its contexts are left open.
+        /// disposed afterwards, so its contexts are closed.
         /// </summary>
         public static string GetLastStreakValue(int particpateId, streaksType type)
         {
 
-            var _manageStreak = new ManageStreak();
-            return (_manageStreak.GetLast(particpateId,type)?.Value ?? 0).ToString() ;
+            using (var _manageStreak = new ManageStreak())
+                return (_manageStreak.GetLast(particpateId,type)?.Value ?? 0).ToString() ;
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Web;
 
 namespace Portals.Models
 {
@@ -131,7 +132,7 @@ namespace Portals.Models
                 // Throws if StartDate is null. Example output for 3:05 pm on 7 March 2024:
                 // "03/07/24 , 03:05 PM".
                 block = block.Replace("[DATE]", Meeting.StartDate.Value.ToString("MM/dd/yy , hh:mm tt"));
-                block = block.Replace("[SUBJECT]", Meeting.Subject);
+                block = block.Replace("[SUBJECT]", HttpUtility.JavaScriptStringEncode(Meeting.Subject));
                 // Throws if MeetingtypeId is null; the value must map to a MeetingTypeEnum member.
                 var expireminutes = ManageMeetings.MeetingTimeOut((MeetingTypeEnum)Meeting.MeetingtypeId.Value);
                 block = block.Replace("[EXPIREDMINUTES]", expireminutes.ToString());

@@ -130,7 +130,7 @@ namespace Portals.Models.Tests
 
         static Meeting Ended(Entity db, int minutesAgo, MeetingTypeEnum type)
         {
-            var meeting = new Meeting() { MeetingID = Guid.NewGuid().ToString(), Subject = "Ended " + minutesAgo, Status = "CONFIRMED", formId = "form" + minutesAgo, EnddateUTC = DateTime.Now.AddMinutes(-minutesAgo), MeetingtypeId = (int)type };
+            var meeting = new Meeting() { MeetingID = Guid.NewGuid().ToString(), Subject = "Ended " + minutesAgo, Status = "CONFIRMED", formId = "form" + minutesAgo, EnddateUTC = DateTime.UtcNow.AddMinutes(-minutesAgo), MeetingtypeId = (int)type };
             db.Meetings.Add(meeting);
             db.SaveChanges();
             return meeting;
@@ -158,6 +158,65 @@ namespace Portals.Models.Tests
         }
 
         [Fact]
+        public void TimedChecksGoByTheUtcEndOnAServerNotOnUtc()
+        {
+            TestDatabase.Fresh();
+            using (var db = Db())
+            {
+                Ended(db, 90, MeetingTypeEnum.GroupMeeting);
+                Ended(db, 150, MeetingTypeEnum.GroupMeeting);
+                var noSurvey = Ended(db, 10, MeetingTypeEnum.GroupMeeting);
+                noSurvey.formId = null;
+                noSurvey.isFewParticpants = false;
+                db.SaveChanges();
+            }
+
+            var (reminders, ready, surveys) = TestDatabase.InZone("America/New_York", () =>
+            {
+                var manager = new ManageMeetings();
+                return (manager.GetMeetingApprochReminder(), manager.GetMeetingsReadytoFinalReport(MeetingTypeEnum.GroupMeeting), manager.GetEndedMeetingWithoutServay().ToList());
+            });
+
+            Assert.Equal(new[] { "Ended 90" }, reminders.Single().Meetings.Select(c => c.Subject));
+            Assert.Equal(new[] { "Ended 150" }, ready.Select(c => c.Subject));
+            Assert.Equal(new[] { "Ended 10" }, surveys.Select(c => c.Subject));
+        }
+
+        [Fact]
+        public void DailySeriesEndsOnItsUntilDateAndAMonthlyRuleWithoutItsMeetingMakesNothing()
+        {
+            TestDatabase.Fresh();
+            var daily = WeeklyInvitation("Stand-up");
+            var start = DateTime.Today.AddDays(-1).AddHours(10);
+            daily.StartDate = daily.TempStartDate = start;
+            daily.TempEndDate = daily.EndDateUTC = start.AddMinutes(30);
+            daily.RecurrenceRule = new RecurrenceRule() { Frequancy = "Daily", Interval = 1, Days = "", ByDay = "", UntilDate = DateTime.Today.AddDays(2) };
+
+            new ManageData().SaveInvitation(daily, 5);
+            new ManageRecurringMeeting().SetupRecurring(new RecurringMeeting() { MeetingId = 999, Frequancy = "Monthly" });
+
+            using (var db = Db())
+                Assert.Equal(Enumerable.Range(-1, 4).Select(d => DateTime.Today.AddDays(d)), db.Meetings.OrderBy(c => c.StartDate).ToList().Select(c => c.StartDate.Value.Date));
+        }
+
+        [Fact]
+        public void CancelledOccurrenceGivenWithItsTimeOfDayIsCancelled()
+        {
+            TestDatabase.Fresh();
+            new ManageMeetings().SaveInvitation(WeeklyInvitation("Plan"), 5);
+            var cancel = WeeklyInvitation("Plan");
+            cancel.IsRecurring = false;
+            cancel.Status = "CANCELLED";
+            cancel.IsOccuranceCanceled = true;
+            cancel.CanceledOccuranceStartDate = Start.AddDays(2);
+
+            new ManageMeetings().SaveInvitation(cancel, 5);
+
+            using (var db = Db())
+                Assert.Equal(Start.AddDays(2), db.Meetings.Single(c => c.Status == "CANCELLED").StartDate);
+        }
+
+        [Fact]
         public void WrapUpStreakCountsUpAndResetsWhenMissed()
         {
             TestDatabase.Fresh();
@@ -175,6 +234,7 @@ namespace Portals.Models.Tests
             streak.Build(new List<MeetingUser>() { Answer(3, false) }, true);
             Assert.Equal("0", ManageStreak.GetLastStreakValue(7, streaksType.Wrapup));
             Assert.Equal("0", ManageStreak.GetLastStreakValue(8, streaksType.Wrapup));
+            Assert.Equal("0", ManageStreaks.GetLastStreakValue(8, streaksType.Wrapup));
         }
     }
 }

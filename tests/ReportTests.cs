@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using ManagmentLibrary.Repository.Helper;
 using Models;
 using Xunit;
 
@@ -34,7 +35,7 @@ namespace Portals.Models.Tests
             {
                 Provider = "Microsoft Exchange Server 2010", FolderName = "Inbox", UniqueID = Guid.NewGuid().ToString(),
                 Subject = "Team sync", Status = "CONFIRMED", TimeZone = "UTC", TempStartDate = end.AddMinutes(-30),
-                TempEndDate = end, EndDateUTC = end, Duration = 30, isFewParticpants = few
+                TempEndDate = end, EndDateUTC = end.ToUniversalTime(), Duration = 30, isFewParticpants = few
             };
             invitation.Organizer.Add(new MailAddress { Address = names[0] + "@example.org", Name = names[0] });
             invitation.EmailReception.AddRange(names.Skip(1).Select(n => new MailAddress { Address = n + "@example.org", Name = n, Role = "Required" }));
@@ -170,6 +171,19 @@ namespace Portals.Models.Tests
         }
 
         [Fact]
+        public void Report_data_without_submitters_and_word_cloud_of_a_participant_without_feelings()
+        {
+            var meeting = AddMeeting(20, false, false, "Ann", "Bob", "Cy");
+
+            var data = new ManageMeetings().GetFinalReportData(meeting.formId);
+            Assert.Contains("There were no magic wand reflections.", data.MagicWand);
+
+            data.ParticpantEmoji = new Dictionary<int, List<string>> { { 1, new List<string> { "Fine" } } };
+            var body = new FinalReportFields("[WORDCLOUDIMAGESTART]word cloud[WORDCLOUDIMAGEEND]", data).AppendWordcloudImage(99);
+            Assert.Contains("values=Stuck-0-False;Overwhelmed-0-False;Disengaged-0-False;Fine-1-False;", body);
+        }
+
+        [Fact]
         public void Check_sends_the_notice_instead_for_one_answer_or_under_20_percent_of_10_or_more()
         {
             var meeting = AddMeeting(150, false, false, "Ann", "Bob", "Cy");
@@ -197,6 +211,9 @@ namespace Portals.Models.Tests
         [Fact]
         public void Check_mails_a_one_to_one_both_answered_the_body_of_its_scenario_and_one_answered_the_notice()
         {
+            var pair = AddMeeting(90, false, false, "Eve", "Fay");
+            Answer(pair, "Eve", "Fay", "Energized");
+            Answer(pair, "Fay", "Eve", "Productive");
             var lone = AddMeeting(90, true, false, "Cy", "Dee");
             var meeting = AddMeeting(90, true, false, "Ann", "Bob");
             foreach (var (m, name, advance) in new[] { (meeting, "Ann", "Yes"), (meeting, "Bob", "Somewhat"), (lone, "Cy", "Yes") })
@@ -216,6 +233,9 @@ namespace Portals.Models.Tests
             Assert.Equal(new[] { expected, expected }, new[] { sent["Ann"], sent["Bob"] });
             Assert.Contains("Not enough of the 2 participants", sent["Cy"]);
             Assert.Contains("Not enough of the 2 participants", sent["Dee"]);
+            // The one-to-one report stores no satisfaction score, whatever the report before it stored.
+            using (var db = Db())
+                Assert.Equal((0m, true), (db.Meetings.Find(meeting.Id).MeetingOverAllScore.Value, db.Meetings.Find(pair.Id).MeetingOverAllScore > 0));
             // A one-to-one wrap-up needs no start-on-time answer to extend the wrap-up streak.
             var users = Users(lone.Id);
             Assert.Equal("1", ManageStreak.GetLastStreakValue(users["Cy"].ParticipateId.Value, streaksType.Wrapup));
@@ -232,7 +252,8 @@ namespace Portals.Models.Tests
             Answer(waiting, "Cy", "", "Fine");
             int mails = stub.Mails.Count;
 
-            new ManageSendGrid().Check();
+            // On a server not on UTC, too.
+            TestDatabase.InZone("America/New_York", () => { new ManageSendGrid().Check(); return 0; });
 
             var sent = stub.Mails.Skip(mails).ToList();
             Assert.Equal(new[] { "Alex <alex@company.example>", "Alex <alex@mail.example>", "Sam <sam@company.example>" }, sent.Select(m => m.To.Single()).OrderBy(t => t));

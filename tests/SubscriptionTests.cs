@@ -67,6 +67,11 @@ namespace Portals.Models.Tests
             Assert.Equal(new[] { "bob", "org" }, Registered(m3));
             Assert.Equal(new[] { "bob: m2", "bob: m3", "org: m2", "org: m3" }, Sent(Surveys()));
 
+            // An address stored without a meeting is kept only while it has not unsubscribed.
+            ManageParticpant.RegisterParticpant(new MailAddress() { Address = "eve@example.com", Name = "eve" });
+            using (var db = new Entity(ManageData.GetSqlConnectionString("Entity")))
+                Assert.True(db.Participates.Any(c => c.Email == "eve@example.com"));
+
             Assert.True(new ManageParticpant().Subscribe(new MailAddress() { Address = "Ann@example.com" }));
             int m4 = Save("m4");
 

@@ -20,7 +20,7 @@ namespace Portals.Models.Tests
         }
 
         // An ended meeting of `count` people (the first organizes it, the third wants no wrap-ups).
-        static Meeting AddEndedMeeting(int count, bool few)
+        static Meeting AddEndedMeeting(int count, bool few, string subject = "Weekly sync")
         {
             using (var db = new Entity(ManageData.GetSqlConnectionString("Entity")))
             {
@@ -28,8 +28,8 @@ namespace Portals.Models.Tests
                 { Name = "Person " + i, Email = $"Person{i}@example.org", WrapUpNotify = i != 2, ReportNotify = true }).ToList();
                 var meeting = new Meeting
                 {
-                    MeetingID = Guid.NewGuid().ToString(), Subject = "Weekly sync", Status = "CONFIRMED", timeZone = "UTC",
-                    StartDate = DateTime.Now.AddHours(-1), EndDate = DateTime.Now.AddMinutes(-10), EnddateUTC = DateTime.Now.AddMinutes(-10),
+                    MeetingID = Guid.NewGuid().ToString(), Subject = subject, Status = "CONFIRMED", timeZone = "UTC",
+                    StartDate = DateTime.Now.AddHours(-1), EndDate = DateTime.Now.AddMinutes(-10), EnddateUTC = DateTime.UtcNow.AddMinutes(-10),
                     Duration = 50, MeetingtypeId = few ? 1 : 2, isFewParticpants = few, RecurringMeeting = false, Participate = people[0]
                 };
                 db.Participates.AddRange(people);
@@ -95,6 +95,22 @@ namespace Portals.Models.Tests
             Assert.Null(Field(form, "recognize"));
             Assert.Empty(form["logic"]?.AsArray() ?? new JsonArray());
             Assert.Equal(hook, (string)stub.Webhooks[meeting.formId + "/WEBHooK"]["url"]);
+        }
+
+        [Fact]
+        public void Check_keeps_a_subject_with_quotes_and_markup_as_text_in_form_and_mails()
+        {
+            const string subject = "Q&A: \"<b>plans</b>\" \\ budget";
+            int meetingId = AddEndedMeeting(3, false, subject).Id;
+            int mails = stub.Mails.Count;
+
+            new ManageTypeForm().Check();
+
+            var (meeting, _) = Load(meetingId);
+            Assert.Equal(subject, (string)stub.Forms[meeting.formId]["title"]);
+            var sent = stub.Mails.Skip(mails).ToList();
+            Assert.Equal(2, sent.Count);
+            Assert.All(sent, m => Assert.Contains("wrap up Q&amp;A: &quot;&lt;b&gt;plans&lt;/b&gt;&quot; \\ budget of", m.Body));
         }
 
         [Fact]

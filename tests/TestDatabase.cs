@@ -19,5 +19,24 @@ namespace Portals.Models.Tests
             Environment.SetEnvironmentVariable("SQLCONNSTR_Entity", DatabaseScripts.Create(path));
             return path;
         }
+
+        /// <summary>
+        /// Runs the code as on a server whose local time zone is `zone`.
+        /// </summary>
+        public static T InZone<T>(string zone, Func<T> run)
+        {
+            var before = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                return run();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", before);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
     }
 }

@@ -10,7 +10,8 @@ namespace Models
 {
     /// <summary>
     /// Sets EF6 up for SQLite in code: the provider, and connections made from plain connection
-    /// strings such as "Data Source=/path/meetings.db".
+    /// strings such as "Data Source=/path/meetings.db". Dates are written and read as they are, with
+    /// no time zone, so a UTC value (EnddateUTC) reads back as UTC on a server not on UTC.
     /// </summary>
     public class SQLiteDbConfiguration : DbConfiguration, IDbConnectionFactory
     {
@@ -27,7 +28,7 @@ namespace Models
 
         public DbConnection CreateConnection(string nameOrConnectionString)
         {
-            return new SQLiteConnection(nameOrConnectionString);
+            return new SQLiteConnection(nameOrConnectionString + ";DateTimeFormatString=yyyy-MM-dd HH:mm:ss.FFFFFFF");
         }
 
         // EF's canonical date functions reach SQLite under their own names.

@@ -397,8 +397,8 @@ namespace ManagmentLibrary.Repository.Helper
                 return ""; 
             }
 
-            // When the participant has no entry, Value is the default for its type.
-            var ParticpantEmojiVal = _resultModel.ParticpantEmoji.FirstOrDefault(c => c.Key == particpantId).Value;
+            // When the participant has no entry, the list is empty.
+            var ParticpantEmojiVal = _resultModel.ParticpantEmoji.FirstOrDefault(c => c.Key == particpantId).Value ?? new List<string>();
 
             var getEmojiTypeSearch = _resultModel.ParticpantEmoji.Where(c => c.Key != particpantId).Select(c => c.Value).ToList();
             var count = "";
