@@ -187,7 +187,8 @@ namespace Portals.Models.Tests
         {
             TestDatabase.Fresh();
             var daily = WeeklyInvitation("Stand-up");
-            var start = DateTime.Today.AddDays(-1).AddHours(10);
+            // Two days ago, so the occurrences are made from today on.
+            var start = DateTime.Today.AddDays(-2).AddHours(10);
             daily.StartDate = daily.TempStartDate = start;
             daily.TempEndDate = daily.EndDateUTC = start.AddMinutes(30);
             daily.RecurrenceRule = new RecurrenceRule() { Frequancy = "Daily", Interval = 1, Days = "", ByDay = "", UntilDate = DateTime.Today.AddDays(2) };
@@ -196,7 +197,7 @@ namespace Portals.Models.Tests
             new ManageRecurringMeeting().SetupRecurring(new RecurringMeeting() { MeetingId = 999, Frequancy = "Monthly" });
 
             using (var db = Db())
-                Assert.Equal(Enumerable.Range(-1, 4).Select(d => DateTime.Today.AddDays(d)), db.Meetings.OrderBy(c => c.StartDate).ToList().Select(c => c.StartDate.Value.Date));
+                Assert.Equal(new[] { -2, 0, 1, 2 }.Select(d => DateTime.Today.AddDays(d)), db.Meetings.OrderBy(c => c.StartDate).ToList().Select(c => c.StartDate.Value.Date));
         }
 
         [Fact]
