@@ -1,5 +1,5 @@
 #!/bin/bash
-# Starts the mailbox for ManageMail (J1): Debian's dovecot serving IMAPS on 127.0.0.1:10993, user meetings@localhost
+# Starts the mailbox for ManageMail: Debian's dovecot serving IMAPS on 127.0.0.1:10993, user meetings@localhost
 # (password secret) with the folders INBOX and "Deleted Items", empty (the tests append their mails). The server
 # certificate comes from a CA made here and trusted system-wide; MailKit checks revocation, so the certificate names
 # a CRL that a loopback http server (port 10980) serves. Stop with .ci/imap-stop.sh.

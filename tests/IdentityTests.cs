@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Portals.Models.Tests
 {
-    // J11: the sign-in identity with the user's profile claims and permission groups.
+    // The sign-in identity with the user's profile claims and permission groups.
     public class IdentityTests
     {
         [Fact]

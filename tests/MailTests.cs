@@ -13,7 +13,7 @@ using Xunit;
 namespace Portals.Models.Tests
 {
     /// <summary>
-    /// J1 through ManageMail.Check on a fresh database and an emptied mailbox (.ci/imap-start.sh starts it).
+    /// Reading invitations through ManageMail.Check on a fresh database and an emptied mailbox (.ci/imap-start.sh starts it).
     /// </summary>
     public class MailTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Portals.Models.Tests
 {
-    // J5 survey answers (ManageData) and J6 final reports (ManageSendGrid.Check) against the stand-in (stubs/ApiStub).
+    // Survey answers (ManageData) and final reports (ManageSendGrid.Check) against the stand-in (stubs/ApiStub).
     public class ReportTests
     {
         readonly ApiStub.Stub stub = ApiStandIn.Stub;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Portals.Models.Tests
 {
-    // J8: unsubscribing through the id of a mail's link, and subscribing again.
+    // Unsubscribing through the id of a mail's link, and subscribing again.
     public class SubscriptionTests
     {
         readonly ApiStub.Stub stub = ApiStandIn.Stub;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Portals.Models.Tests
 {
-    // J3 wrap-up surveys, J4 resends, J12 workspace cleanup, through ManageTypeForm/TypeFormAPI/SendGridAPI
+    // Wrap-up surveys, resends and the workspace cleanup, through ManageTypeForm/TypeFormAPI/SendGridAPI
     // against the stand-in (stubs/ApiStub) on the seeded loopback address.
     public class SurveyTests
     {

@@ -15,7 +15,7 @@ INSERT INTO Settings (Name, Value) VALUES ('BIG_MEETING_SURVEY_TIMEOUT', '180');
 INSERT INTO Settings (Name, Value) VALUES ('ONE_TO_ONE_REMINDER_TIMEOUT', '30');
 INSERT INTO Settings (Name, Value) VALUES ('REMINDER_TIMEOUT', '60');
 INSERT INTO Settings (Name, Value) VALUES ('BIG_MEETING_REMINDER_TIMEOUT', '90');
--- J3/J4/J12: wrap-up survey mail and Typeform forms (stand-in addresses: stubs/ApiStub on http://127.0.0.1:5080)
+-- Wrap-up survey mail and Typeform forms (stand-in addresses: stubs/ApiStub on http://127.0.0.1:5080)
 INSERT INTO Settings (Name, Value) VALUES ('SURVEY_HTML_TEMPLATE', '<html><body>
 <p>It is time to wrap up [MEETINGNAME] of [MEETINGDATE] at [MEETINGTIME] (organizer: [MEETINGORGANIZER], [PARTICIPANTNUMBERS] participants, recurring: [RECURRING], score: [MEETINGEFFECTIVE], rating: [MEETINGRATING]).</p>
 <p><a href="http://127.0.0.1:5080/to/%5BFORMID%5D#email=%EMAIL%">Open the wrap-up http://127.0.0.1:5080/to/[FORMID]</a> before [MEETINCLOSING].</p>
@@ -51,7 +51,7 @@ INSERT INTO Settings (Name, Value) VALUES ('EXPIRE_TYPEFORM', '{"title": "[SUBJE
 "fields": [{"ref": "closed", "title": "The wrap-up of [SUBJECT] ([DATE]) closed [EXPIREDMINUTES] minutes after the meeting ended.", "type": "statement"}]}');
 INSERT INTO Settings (Name, Value) VALUES ('TYPEFORM_HOOK_URL', 'http://localhost/TypeForm/WebHook');
 INSERT INTO Settings (Name, Value) VALUES ('1_TYPEFORM_HOOK_URL', 'http://localhost/TypeForm/WebHook1to1');
--- J6 final reports: the group report, the not-enough-responses notice and the one-to-one report bodies
+-- Final reports: the group report, the not-enough-responses notice and the one-to-one report bodies
 INSERT INTO Settings (Name, Value) VALUES ('EMAIL_HTML_TEMPLATE', '<html><body>
 <h2>STRETCH Report: [MEETINGNAME]</h2>
 <p>[MEETINGDATE], organized by [MEETINGORGANIZER] (recurring: [RECURRING]); the wrap-up closed at [MEETINCLOSING] (form [FORMID]).</p>
