@@ -108,11 +108,11 @@ namespace Portals.Models
             // Only the exact string "Yes" counts; null or any other casing counts as no.
             decimal MeetingStartOnTime = (decimal)meetingusers.Count(c => c.IsMeetingStartOnTimeAnswer == "Yes") / meetingusers.Count * 100;
             decimal MeetingIsEffective = (decimal)meetingusers.Count(c => c.EffectiveMeetingAnswer == "Yes") / meetingusers.Count * 100;
-            IEnumerable<string> getTheyNeedList = meetingusers.Where(c => !string.IsNullOrEmpty(c.MeetingFeelingAnswer)).Select(c => c.MeetingFeelingAnswer);
+            IEnumerable<string> feelingAnswers = meetingusers.Where(c => !string.IsNullOrEmpty(c.MeetingFeelingAnswer)).Select(c => c.MeetingFeelingAnswer);
             // One answer may hold several emojis separated by ';', so each is counted separately.
             // For example, "A;B" and "A" give A then B. On a tie, the emoji seen first wins
             // because the ordering is stable.
-            List<string> eomoji2 = string.Join(";", getTheyNeedList).Split(';').GroupBy(c => c).OrderByDescending(c => c.Count()).Select(c => c.Key).Take(2).ToList();
+            List<string> topEmojis = string.Join(";", feelingAnswers).Split(';').GroupBy(c => c).OrderByDescending(c => c.Count()).Select(c => c.Key).Take(2).ToList();
 
 
             html = "<table style='border: 1px solid black;'><tbody>";
@@ -122,7 +122,7 @@ namespace Portals.Models
             html += string.Format("<tr><td>Got What They Need</td><td>{0}%</td></tr>", Math.Round(MeetingIsEffective, 1));
 
             // Answer text is HTML-encoded so it cannot add markup to the e-mail.
-            html += "<tr><td>Top 2 Emoji</td><td>" + string.Join(",", eomoji2.Select(WebUtility.HtmlEncode)) + "</td></tr>";
+            html += "<tr><td>Top 2 Emoji</td><td>" + string.Join(",", topEmojis.Select(WebUtility.HtmlEncode)) + "</td></tr>";
 
 
             html += "</table>";
@@ -145,8 +145,8 @@ namespace Portals.Models
             // has none.
             string MeetingStartOnTime = model.overallMeetingStartOnTime == Decimal.MinusOne?"Not Enough Response": model.overallMeetingStartOnTime.ToString()+"%";
             string  MeetingIsEffective = model.overallGetTheyNeed.ToString();
-            IEnumerable<string> getTheyNeedList = model.ScoresParticpant.Where(c => !string.IsNullOrEmpty(c.MeetingFeelingAnswer)).Select(c => c.MeetingFeelingAnswer);
-            List<string> eomoji2 = string.Join(";", getTheyNeedList).Split(';').GroupBy(c => c).OrderByDescending(c => c.Count()).Select(c => c.Key).Take(2).ToList();
+            IEnumerable<string> feelingAnswers = model.ScoresParticpant.Where(c => !string.IsNullOrEmpty(c.MeetingFeelingAnswer)).Select(c => c.MeetingFeelingAnswer);
+            List<string> topEmojis = string.Join(";", feelingAnswers).Split(';').GroupBy(c => c).OrderByDescending(c => c.Count()).Select(c => c.Key).Take(2).ToList();
 
 
             html = "<table style='border: 1px solid black;'><tbody>";
@@ -155,7 +155,7 @@ namespace Portals.Models
             html += string.Format("<tr><td>On Time </td><td>{0}</td></tr>", MeetingStartOnTime);
             html += string.Format("<tr><td>Got What They Need</td><td>{0}%</td></tr>", MeetingIsEffective);
 
-            html += "<tr><td>Top 2 Emoji</td><td>" + string.Join(",", eomoji2.Select(WebUtility.HtmlEncode)) + "</td></tr>";
+            html += "<tr><td>Top 2 Emoji</td><td>" + string.Join(",", topEmojis.Select(WebUtility.HtmlEncode)) + "</td></tr>";
 
 
             html += "</table>";

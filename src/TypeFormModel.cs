@@ -70,7 +70,7 @@ namespace Portals.Models
         
     }
 
-    public class SubProperties2:Properties
+    public class ChoiceProperties:Properties
     {
         public bool randomize { get; set; }
         public bool allow_multiple_selection { get; set; }
@@ -138,14 +138,14 @@ namespace Portals.Models
     public class Condition
     {
         public string op { get; set; }
-        public List<Var2> vars { get; set; }
+        public List<ConditionVar> vars { get; set; }
     }
 
     /// <summary>
-    /// Second nesting level of a logic condition; a condition holds Var2 items, each of which may
+    /// Second nesting level of a logic condition; a condition holds ConditionVar items, each of which may
     /// group further Var leaves with its own op.
     /// </summary>
-    public class Var2
+    public class ConditionVar
     {
         public string type { get; set; }
         public string value { get; set; }

@@ -36,7 +36,7 @@ namespace Portals.Models.TypeForm
         public List<Field> fields { get; set; }
     }
 
-    public class Choice2
+    public class ChoiceLabel
     {
         public string label { get; set; }
     }

@@ -96,10 +96,10 @@ namespace Portals.Models.TypeForms
     }
 
     /// <summary>
-    /// Var2 can hold a list of Var, but Var holds none, so condition variables nest at most two
+    /// ConditionVar can hold a list of Var, but Var holds none, so condition variables nest at most two
     /// levels deep.
     /// </summary>
-    public class Var2
+    public class ConditionVar
     {
         public string type { get; set; }
         public string value { get; set; }
@@ -117,7 +117,7 @@ namespace Portals.Models.TypeForms
     public class Condition
     {
         public string op { get; set; }
-        public List<Var2> vars { get; set; }
+        public List<ConditionVar> vars { get; set; }
     }
 
     public class Logic
