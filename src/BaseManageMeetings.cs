@@ -177,7 +177,6 @@ namespace Portals.Models
             particpantSvc.Subscribe(InvitiationObject.Organizer.FirstOrDefault());
             var Organizer = particpantSvc.RegisteredParticpant;
             var Meetingresult = RegisterMeeting(InvitiationObject, Organizer);
-            int meetingId = Meetingresult.Id;
             // Participants are cleared only while the meeting has not ended yet, so past meetings
             // keep their recorded attendance while the current lists are still added below.
             if (InvitiationObject.EndDateUTC > DateTime.UtcNow)
@@ -192,7 +191,7 @@ namespace Portals.Models
             // picked for a survey.
             if (Meetingresult.EnddateUTC < DateTime.UtcNow.Date)
             {
-                CloseMeeting(meetingId);
+                CloseMeeting(Meetingresult.Id);
             }
         }
 
@@ -207,68 +206,67 @@ namespace Portals.Models
         private Meeting RegisterMeeting(Invitation InvitiationObject, Participate Organizer)
         {
             Meeting meeting = new Meeting();
-            var mettingType = InvitiationObject.EmailReception.Count + 1;
+            var attendeeCount = InvitiationObject.EmailReception.Count + 1;
             // Meeting size counts the organizer plus every recipient: 1 recipient gives 2 and
             // OneToOne, 2 to 11 recipients give 3 to 12 and GroupMeeting, 12 or more recipients
             // give 13 or more and BigMeeting.
-            var val = (mettingType <= 2) ? MeetingTypeEnum.OneToOne : ((mettingType > 12) ? MeetingTypeEnum.BigMeeting : MeetingTypeEnum.GroupMeeting);
-            meeting.MeetingtypeId = (int)val;
+            var meetingType = (attendeeCount <= 2) ? MeetingTypeEnum.OneToOne : ((attendeeCount > 12) ? MeetingTypeEnum.BigMeeting : MeetingTypeEnum.GroupMeeting);
+            meeting.MeetingtypeId = (int)meetingType;
             // An existing MeetingID means this invitation updates or cancels a meeting already
             // stored, so its occurrences are edited in place instead of a new row being added.
             if (_unitOfWork.DoWork.IsExist(c => c.MeetingID == InvitiationObject.UniqueID))
             {
 
-                var List = _unitOfWork.DoWork.List(c => c.MeetingID == InvitiationObject.UniqueID);
+                var MeetingInstances = _unitOfWork.DoWork.List(c => c.MeetingID == InvitiationObject.UniqueID);
 
-                Meeting LastOccurance;
+                Meeting TargetOccurance;
                 // For an updated occurrence, only the rows on the invitation's start date are
                 // edited; when none matches, every occurrence is edited and the earliest one is
                 // treated as the target.
                 if (InvitiationObject.IsOccuranceUpdated)
                 {
-                    LastOccurance = null;
-                    if (List.Any(c => c.StartDate.Value.Date == InvitiationObject.StartDate.Date))
+                    TargetOccurance = null;
+                    if (MeetingInstances.Any(c => c.StartDate.Value.Date == InvitiationObject.StartDate.Date))
                     {
-                        LastOccurance = List.FirstOrDefault(c => c.StartDate.Value.Date == InvitiationObject.StartDate.Date);
-                        List = List.Where(c => c.StartDate.Value.Date == InvitiationObject.StartDate.Date);
+                        TargetOccurance = MeetingInstances.FirstOrDefault(c => c.StartDate.Value.Date == InvitiationObject.StartDate.Date);
+                        MeetingInstances = MeetingInstances.Where(c => c.StartDate.Value.Date == InvitiationObject.StartDate.Date);
                     }
                     else
                     {
-                        LastOccurance = List.OrderBy(c => c.StartDate).FirstOrDefault();
+                        TargetOccurance = MeetingInstances.OrderBy(c => c.StartDate).FirstOrDefault();
                     }
 
                 }
 
                 else
-                    LastOccurance = List.OrderBy(c => c.StartDate).FirstOrDefault();
+                    TargetOccurance = MeetingInstances.OrderBy(c => c.StartDate).FirstOrDefault();
 
-                meeting = LastOccurance;
+                meeting = TargetOccurance;
                 // A single-occurrence cancellation returns before any field is copied, so the rest
                 // of the invitation is ignored in that case.
                 if (InvitiationObject.IsOccuranceCanceled)
                 {
-                    int IdMeeting = (int)LastOccurance.Id;
-                    RegisterCancellationMeeting(InvitiationObject, IdMeeting);
+                    RegisterCancellationMeeting(InvitiationObject, TargetOccurance.Id);
                     // This compares only the date parts of the stored start and of
                     // CanceledOccuranceStartDate.
-                    var toBcanceld = List.FirstOrDefault(c => c.StartDate.Value.Date == InvitiationObject.CanceledOccuranceStartDate.Date);
-                    if (toBcanceld != null)
+                    var meetingToCancel = MeetingInstances.FirstOrDefault(c => c.StartDate.Value.Date == InvitiationObject.CanceledOccuranceStartDate.Date);
+                    if (meetingToCancel != null)
                     {
                         // An occurrence other than the target is marked CANCELLED, while the
                         // target row itself is closed instead.
-                        if (toBcanceld.Id != LastOccurance.Id)
+                        if (meetingToCancel.Id != TargetOccurance.Id)
                         {
-                            CancelMeeting(toBcanceld.Id);
+                            CancelMeeting(meetingToCancel.Id);
                         }
                         else
                         {
-                            CloseMeeting(toBcanceld.Id);
+                            CloseMeeting(meetingToCancel.Id);
                         }
                     }
                     return meeting;
                 }
 
-                foreach (var oOccurance in List)
+                foreach (var oOccurance in MeetingInstances)
                 {
                     var targetMeeting = _unitOfWork.DoWork.Find(oOccurance.Id);
                     targetMeeting.Duration = InvitiationObject.Duration;
@@ -277,7 +275,7 @@ namespace Portals.Models
                     targetMeeting.MailDate = InvitiationObject.MailDate;
                     // Start and end are moved only on the target occurrence and only when it falls
                     // on the invitation's date, so other occurrences keep their own times.
-                    if (LastOccurance.Id == targetMeeting.Id)
+                    if (TargetOccurance.Id == targetMeeting.Id)
                     {
                         if (oOccurance.StartDate.Value.Date == InvitiationObject.StartDate.Date)
                         {
@@ -309,8 +307,8 @@ namespace Portals.Models
                     // MailHelper.GetUtcTime.
                     try
                     {
-                        TimeZoneInfo tzInfo1 = TimeZoneInfo.FindSystemTimeZoneById(targetMeeting.timeZone);
-                        DateTimeWithZone MeetingEndDateWithZone = new DateTimeWithZone((DateTime)targetMeeting.EndDate, tzInfo1);
+                        TimeZoneInfo tzInfo = TimeZoneInfo.FindSystemTimeZoneById(targetMeeting.timeZone);
+                        DateTimeWithZone MeetingEndDateWithZone = new DateTimeWithZone((DateTime)targetMeeting.EndDate, tzInfo);
                         utcTime = MeetingEndDateWithZone.UniversalTime;
                     }
                     catch (Exception ex)

@@ -64,8 +64,8 @@ namespace Portals.Models
             // nothing else is registered or logged.
             if (InvitiationObject.Provider.Contains("Google Calendar") && InvitiationObject.FolderName == "Deleted Items")
             {
-                DateTime tillate = InvitiationObject.RecurrenceRule.UntilDate;
-                var meeting = _unitOfWork.DoWork.List(c => c.StartDate > tillate && c.MeetingID == InvitiationObject     .UniqueID);
+                DateTime untilDate = InvitiationObject.RecurrenceRule.UntilDate;
+                var meeting = _unitOfWork.DoWork.List(c => c.StartDate > untilDate && c.MeetingID == InvitiationObject.UniqueID);
                 _unitOfWork.DoWork.DeleteRange(meeting.ToList());
                 _unitOfWork.SaveResult();
                 return;
@@ -77,7 +77,6 @@ namespace Portals.Models
            
             //Register Meeting
             var RegisteredMeeting = RegisterMeeting(InvitiationObject, OrgnizerParticpant);
-            var MeetingId = RegisteredMeeting.Id;
             // Participants are rebuilt from the invite only while the meeting has not ended. For a
             // past meeting the existing rows, and the survey answers on them, are kept and the
             // registrations below only add missing people.
@@ -90,12 +89,12 @@ namespace Portals.Models
             //Register Participte and Participates To Meeting
             ParticpantManager.RegisterParticpants(RegisteredMeeting.Id, InvitiationObject.EmailReception);
 
-            ManageRecurringMeeting ReccuringMeeting = new ManageRecurringMeeting();
-            ReccuringMeeting.Save(InvitiationObject, RegisteredMeeting.Id);
+            ManageRecurringMeeting recurringManage = new ManageRecurringMeeting();
+            recurringManage.Save(InvitiationObject, RegisteredMeeting.Id);
             //Cloase Meeting 
             if (RegisteredMeeting.EnddateUTC < DateTime.UtcNow.Date)
             {
-                CloseMeeting(MeetingId);
+                CloseMeeting(RegisteredMeeting.Id);
             }
             WriteLog(string.Format("Meeting Stored In DB with Id={0}", RegisteredMeeting.Id));
         }
@@ -229,22 +228,22 @@ namespace Portals.Models
                     {
                         _meeting.RecurringUntilDate = InvitiationObject.RecurrenceRule.UntilDate;
                     }
-                    DateTime datetime;
+                    DateTime utcTime;
                     // The end date is local to the meeting's zone. The zone id is tried as a
                     // Windows time zone id first, and any failure, such as an unknown id, falls
                     // back to MailHelper's conversion.
                     try
                     {
-                        TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_meeting.timeZone);
-                        DateTimeWithZone utcTime = new ManageData.DateTimeWithZone(_meeting.EndDate.Value, tzi);
-                        datetime = utcTime.UniversalTime;
+                        TimeZoneInfo tzInfo = TimeZoneInfo.FindSystemTimeZoneById(_meeting.timeZone);
+                        DateTimeWithZone MeetingEndDateWithZone = new DateTimeWithZone(_meeting.EndDate.Value, tzInfo);
+                        utcTime = MeetingEndDateWithZone.UniversalTime;
                     }
                     catch (Exception)
                     {
-                        datetime = MailHelper.GetUtcTime(_meeting.EndDate.Value, _meeting.timeZone);
+                        utcTime = MailHelper.GetUtcTime(_meeting.EndDate.Value, _meeting.timeZone);
                     }
                     _meeting.ModifiedDate = DateTime.Now;
-                    _meeting.EnddateUTC = datetime;
+                    _meeting.EnddateUTC = utcTime;
                     this._unitOfWork.DoWork.Edit(_meeting);
                 }
 
@@ -346,7 +345,7 @@ namespace Portals.Models
             MeetingScore.VoteRefId = string.Join(";", Answer.VoteRefIds);
             MeetingScore.MeetingFeelingAnswer = string.Join(";", Answer.MeetingFeelingAnswer);
 
-            MeetingScore.TypeFormToken = (string)Answer.TypeFormToken;
+            MeetingScore.TypeFormToken = Answer.TypeFormToken;
 
             // The extra form data is optional. When it is null, the network id and agent already
             // stored are kept.
@@ -458,11 +457,11 @@ namespace Portals.Models
             var MeetingUserandScore = this._ParticipateMeetingunitOfWork.DoWork.List(c => c.MeetingId == Result.Meeting.Id);
             var AllsubmittedPrticpantAndScore = MeetingUserandScore.Where(c => c.SubmitDate.HasValue).Count();
             
-            var VotngOptions = MeetingUserandScore.Count(c => c.IsMeetingStartOnTimeAnswer == "I wasn't there");
+            var NotThereCount = MeetingUserandScore.Count(c => c.IsMeetingStartOnTimeAnswer == "I wasn't there");
             var AllRequiredPrs = MeetingUserandScore.Count(c => (c.ParticpantRole == "Organizer" || c.ParticpantRole == "Required"));
             var AllOptionalPrs = MeetingUserandScore.Count(c => c.ParticpantRole == "Optional" && c.SubmitDate.HasValue);
             //Set Varables to be hold for the final Report.
-            var SubmittedPrticpantAndScore = AllsubmittedPrticpantAndScore - VotngOptions;
+            var SubmittedPrticpantAndScore = AllsubmittedPrticpantAndScore - NotThereCount;
 
             // The denominator is the organizer and required rows whether or not they submitted,
             // plus only those optional people who submitted. For example, 5 required, 1 optional
@@ -470,7 +469,7 @@ namespace Portals.Models
             // division throws.
             var TotalRequirmentPrs = AllRequiredPrs + AllOptionalPrs;
             Result.SubmittedParticpant = AllsubmittedPrticpantAndScore;
-            Result.MeetingCompletion = Math.Round(((decimal)(Result.SubmittedParticpant * 100) / (decimal)(TotalRequirmentPrs)), 1);
+            Result.MeetingCompletion = Math.Round(((decimal)(Result.SubmittedParticpant * 100) / TotalRequirmentPrs), 1);
             
             // The report counts as complete only when every row, optional ones included, has a
             // submit date.
@@ -482,7 +481,7 @@ namespace Portals.Models
             // This is the share of all rows with a non-blank magic wand answer, formatted with two
             // decimals. For example, 1 of 8 gives "12.50". With no rows the division yields NaN,
             // not an exception.
-            var magicWandPrecentage = (((double)MeetingUserandScore.Where(c => c.MissingMeetingAnswer != null && c.MissingMeetingAnswer.Trim().Length != 0).Count() / (double)MeetingUserandScore.Count()) * 100).ToString("0.00");
+            var magicWandPercentage = (((double)MeetingUserandScore.Where(c => c.MissingMeetingAnswer != null && c.MissingMeetingAnswer.Trim().Length != 0).Count() / MeetingUserandScore.Count()) * 100).ToString("0.00");
 
 
 
@@ -490,13 +489,13 @@ namespace Portals.Models
             // percentage text says there were none.
             Result.HasMagicWand = MeetingUserandScore.Where(c => c.MissingMeetingAnswer != null).Count() != 0;
             // The string compare relies on the "0.00" format used above.
-            if (magicWandPrecentage == "0.00")
+            if (magicWandPercentage == "0.00")
             {
                 Result.MagicWand = "There were no magic wand reflection";
             }
             else
             {
-                Result.MagicWand = magicWandPrecentage+" % added Magic Wand reflections";
+                Result.MagicWand = magicWandPercentage+" % added Magic Wand reflections";
             }
             //Feelings values "Energized", "Curious", "Productive", "Fine", "Overwhelmed", "Stuck", "Disengaged"
             Result.Energized = GetMagicWands("Energized", Result.Meeting.Id);
@@ -528,13 +527,13 @@ namespace Portals.Models
             {
                 sub = 1;
             }
-            Result.overallGetTheyNeed = Math.Round(((decimal)lOverallGetTheyNeed * 100) / (decimal)(sub), 1);
+            Result.overallGetTheyNeed = Math.Round(((decimal)lOverallGetTheyNeed * 100) / sub, 1);
            //Get All MeetingUsers who answered Answer This Question And remove "I wasn't there"
-            var AbsentCount = MeetingUserandScore.Count(c => !String.IsNullOrEmpty(c.IsMeetingStartOnTimeAnswer) && c.IsMeetingStartOnTimeAnswer != "I wasn't there") ;
+            var StartOnTimeAnswerCount = MeetingUserandScore.Count(c => !String.IsNullOrEmpty(c.IsMeetingStartOnTimeAnswer) && c.IsMeetingStartOnTimeAnswer != "I wasn't there") ;
             
             // With fewer than 2 real answers the rate is not computed. The value -1 marks that it
             // is unavailable.
-            if (AbsentCount < 2)
+            if (StartOnTimeAnswerCount < 2)
             {
                 Result.overallMeetingStartOnTime = -1;
             }
@@ -543,7 +542,7 @@ namespace Portals.Models
                 var AllParsipantAnsweredYesAndInMeeting = MeetingUserandScore.Count(c => c.IsMeetingStartOnTimeAnswer == "Yes" && c.IsInMeeting.Value);
                 // This rate divides by attending submitters without the floor to 1 used above, and
                 // it counts only "Yes" answers from rows still marked as in the meeting.
-                Result.overallMeetingStartOnTime = Math.Round(((decimal)AllParsipantAnsweredYesAndInMeeting * 100) / (decimal)(SubmittedPrticpantAndScore), 1);
+                Result.overallMeetingStartOnTime = Math.Round(((decimal)AllParsipantAnsweredYesAndInMeeting * 100) / SubmittedPrticpantAndScore, 1);
             }
             //Checkes If subbmitions Over all > 25 then 5+ otherwise 20%
             if (Result.TotalParticipates >= 25)
@@ -552,7 +551,7 @@ namespace Portals.Models
             }
             else if(Result.TotalParticipates >= 10 && Result.TotalParticipates < 25)
             {
-                var submitionrate= Math.Round((decimal)Result.SubmittedParticpant / (decimal)Result.TotalParticipates * 100, 1);
+                var submitionrate= Math.Round((decimal)Result.SubmittedParticpant / Result.TotalParticipates * 100, 1);
                 Result.MeetingCanSendReport = submitionrate >= 20;
             }
             return Result;
@@ -684,10 +683,10 @@ namespace Portals.Models
         {
             // Each log entry opens its own context and saves right away, so logging does not
             // depend on any ManageData instance.
-            DAL.UnitOfWork<Log> Log = new DAL.UnitOfWork<Log>(new Entity(GetSqlConnectionString("Entity")), "");
-            Log.DoWork.Add(new Log() { LogDate = DateTime.Now, Text = text });
-            Log.SaveResult();
-            Log.Dispose();
+            DAL.UnitOfWork<Log> logUnitOfWork = new DAL.UnitOfWork<Log>(new Entity(GetSqlConnectionString("Entity")), "");
+            logUnitOfWork.DoWork.Add(new Log() { LogDate = DateTime.Now, Text = text });
+            logUnitOfWork.SaveResult();
+            logUnitOfWork.Dispose();
             GC.Collect();
         }
 

@@ -22,9 +22,8 @@ namespace Portals.Models
             {
                 // The number passed on is the current reception count plus one. For example, 2
                 // earlier receptions give 3.
-                var count = item.EmailReception.Count+1;
                 ManageData manageData = new ManageData();
-                manageData.SaveInvitation(item, count);
+                manageData.SaveInvitation(item, item.EmailReception.Count+1);
             }
         }
 
@@ -56,10 +55,7 @@ namespace Portals.Models
                         {
                             var message = folder.GetMessage(unreadMessageUID);
 
-                            var calendar = message.BodyParts.Any(c => c.ContentType.MimeType == "text/calendar");
-                            
-
-                            if (calendar)
+                            if (message.BodyParts.Any(c => c.ContentType.MimeType == "text/calendar"))
                             {
                                 try
                                 {
@@ -146,11 +142,11 @@ namespace Portals.Models
         /// Only the first text/calendar part and the first event in it are used. A calendar with no
         /// events gives null.
         /// </summary>
-        Ical.Net.CalendarComponents.CalendarEvent GetEvent(MimeKit.MimeMessage MSG)
+        Ical.Net.CalendarComponents.CalendarEvent GetEvent(MimeKit.MimeMessage message)
         {
-            var bytes = (MSG.BodyParts.FirstOrDefault(c => c.ContentType.MimeType == "text/calendar") as TextPart).Text;
+            var text = (message.BodyParts.FirstOrDefault(c => c.ContentType.MimeType == "text/calendar") as TextPart).Text;
 
-            return Ical.Net.Calendar.Load(bytes).Events.FirstOrDefault();
+            return Ical.Net.Calendar.Load(text).Events.FirstOrDefault();
         }
 
     }

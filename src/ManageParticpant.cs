@@ -31,14 +31,14 @@ namespace Portals.Models
         /// The single-address form follows the same unsubscribe check and meeting link as the list
         /// form.
         /// </summary>
-        internal static void RegisterParticpant(int meetingId, MailAddress Addresses)
+        internal static void RegisterParticpant(int meetingId, MailAddress Address)
         {
             using (IManageParticpant manageParticpant = new ManageParticpant())
             {
-                if (!manageParticpant.IsUnsubscribe(Addresses.Address))
+                if (!manageParticpant.IsUnsubscribe(Address.Address))
                 {
-                    var participate = manageParticpant.RegisterParticipate(Addresses);
-                    manageParticpant.RegisterParticipateToMeeting(participate, meetingId, false, Addresses.Role);
+                    var participate = manageParticpant.RegisterParticipate(Address);
+                    manageParticpant.RegisterParticipateToMeeting(participate, meetingId, false, Address.Role);
                 }
             }
         }
@@ -46,13 +46,13 @@ namespace Portals.Models
         /// <summary>
         /// This overload stores the participant without linking it to any meeting.
         /// </summary>
-        internal static void RegisterParticpant(MailAddress Addresses)
+        internal static void RegisterParticpant(MailAddress Address)
         {
             using (IManageParticpant manageParticpant = new ManageParticpant())
             {
-                if (!manageParticpant.IsUnsubscribe(Addresses.Address))
+                if (!manageParticpant.IsUnsubscribe(Address.Address))
                 {
-                    manageParticpant.RegisterParticipate(Addresses);
+                    manageParticpant.RegisterParticipate(Address);
                 }
             }
         }

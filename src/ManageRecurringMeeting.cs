@@ -71,8 +71,7 @@ namespace Portals.Models
             if (FirstTime)
             {
                
-                var meetingId = (int)recurring.MeetingId;
-                DeleteRecurringSeries(meetingId);
+                DeleteRecurringSeries((int)recurring.MeetingId);
 
             }
             switch (recurring.Frequancy)
@@ -124,14 +123,13 @@ namespace Portals.Models
                     {
                         // A date is skipped if that occurrence was cancelled or a meeting of the
                         // series already starts on it. This lets repeated runs avoid duplicates.
-                        var criteria = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
+                        var isCanceled = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
                         var existedMeeting = _unitOfWork.DoWork.IsExist(c => c.MeetingID == OriginalMeeting.MeetingID && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
-                        if (!criteria && !existedMeeting)
+                        if (!isCanceled && !existedMeeting)
                         {
                             try
                             {
-                                var meetingId = (int)recurring.MeetingId;
-                                DuplicateMeeting(meetingId, MeetingDate);
+                                DuplicateMeeting((int)recurring.MeetingId, MeetingDate);
 
                             }
                             catch (Exception exce)
@@ -152,7 +150,6 @@ namespace Portals.Models
         {
             var defaultDate = StartDate.AddDays(30);
             recurring.UntilDate = recurring.UntilDate ?? defaultDate;
-            var daysInMonth = DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month);
 
             var OriginalMeeting = _unitOfWork.DoWork.FirstOrDefault(c => c.Id == recurring.MeetingId);
             if (OriginalMeeting != null)
@@ -167,7 +164,6 @@ namespace Portals.Models
 
                     }
 
-                    var day = recurring.ByDay;
                     var Endday = defaultDate;
                     // Days holds weekday names separated by ';'. They go both into GetDates and
                     // into the weekday check below, which also accepts a date whose weekday name
@@ -177,15 +173,14 @@ namespace Portals.Models
                     var AllDays = GetDates(StartDate, Endday, Days).Where(c => c <= recurring.UntilDate);
                     foreach (DateTime MeetingDate in AllDays)
                     {
-                        var criteria = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
+                        var isCanceled = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
                         var existedMeeting = _unitOfWork.DoWork.IsExist(c => c.MeetingID == OriginalMeeting.MeetingID && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
-                        var isExisted = Days.Contains(MeetingDate.DayOfWeek.ToString()) || recurring.ByDay.Contains(MeetingDate.DayOfWeek.ToString());
-                        if (!criteria && !existedMeeting && isExisted)
+                        var isMeetingDay = Days.Contains(MeetingDate.DayOfWeek.ToString()) || recurring.ByDay.Contains(MeetingDate.DayOfWeek.ToString());
+                        if (!isCanceled && !existedMeeting && isMeetingDay)
                         {
                             try
                             {
-                                var meetingId = (int)recurring.MeetingId;
-                                DuplicateMeeting(meetingId, MeetingDate);
+                                DuplicateMeeting((int)recurring.MeetingId, MeetingDate);
 
                             }
                             catch (Exception)
@@ -227,10 +222,10 @@ namespace Portals.Models
                         {
                             foreach (DateTime MeetingDate in AllDays)
                             {
-                                var criteria = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate);
+                                var isCanceled = _CanceledMeetingOccuranceunitOfWork.DoWork.IsExist(c => c.MeetingId == OriginalMeeting.Id && DbFunctions.TruncateTime(c.StartDate) == MeetingDate);
                                 var existedMeeting = _unitOfWork.DoWork.IsExist(c => c.MeetingID == OriginalMeeting.MeetingID && DbFunctions.TruncateTime(c.StartDate) == MeetingDate.Date);
 
-                                if (!criteria && !existedMeeting)
+                                if (!isCanceled && !existedMeeting)
                                 {
                                     try
                                     {
@@ -258,14 +253,13 @@ namespace Portals.Models
         /// name array means all seven days. Each name must match a DayOfWeek name exactly, or
         /// Enum.Parse throws. If start is after end, the result is empty.
         /// </summary>
-        IEnumerable<DateTime> GetDates(DateTime start, DateTime end, string[] dayes = null, bool MonthsOnly = false)
+        IEnumerable<DateTime> GetDates(DateTime start, DateTime end, string[] dayNames = null, bool MonthsOnly = false)
         {
             if (start.Date > end.Date)
             {
                 return new List<DateTime>();
             }
-            var daysOfWeek = dayes;
-            var days = dayes?.Count() > 0 ? daysOfWeek.Select(s => (DayOfWeek)Enum.Parse(typeof(DayOfWeek), s)).ToArray() : new[]
+            var days = dayNames?.Count() > 0 ? dayNames.Select(s => (DayOfWeek)Enum.Parse(typeof(DayOfWeek), s)).ToArray() : new[]
                    {
                           DayOfWeek.Sunday,
                           DayOfWeek.Monday,
@@ -331,27 +325,27 @@ namespace Portals.Models
 
             var ParticipantsCount = GetParticipatesByMeetingId(meetingId).Count;
 
-            // The type comes from the participant count: 0 to 2 gives InDepth, 3 to 12 gives
-            // Huddle, and 13 or more gives TownHall.
+            // The type comes from the participant count: 0 to 2 gives OneToOne, 3 to 12 gives
+            // GroupMeeting, and 13 or more gives BigMeeting.
             var meetingType = ParticipantsCount <= 2 ? MeetingTypeEnum.OneToOne : ParticipantsCount <= 12 ? MeetingTypeEnum.GroupMeeting : MeetingTypeEnum.BigMeeting;
 
             // Now is kept as the UTC end only if the fallback below also fails to set it.
             fullEnddateUTC = DateTime.Now;
             try
             {
-                var timeZoneInfoObj = TimeZoneInfo.FindSystemTimeZoneById(OriginalMeeting.timeZone);
-                ManageData.DateTimeWithZone dateWithZoneByNewDatabaseAndObject = new ManageData.DateTimeWithZone(fullDateEnd, timeZoneInfoObj);
-                fullEnddateUTC = dateWithZoneByNewDatabaseAndObject.UniversalTime;
+                var tzInfo = TimeZoneInfo.FindSystemTimeZoneById(OriginalMeeting.timeZone);
+                ManageData.DateTimeWithZone MeetingEndDateWithZone = new ManageData.DateTimeWithZone(fullDateEnd, tzInfo);
+                fullEnddateUTC = MeetingEndDateWithZone.UniversalTime;
             }
             catch (Exception exce)
             {
-                var currentTime = MailHelper.GetTimeZoneDBObject(fullDateEnd, OriginalMeeting.timeZone);
-                timezone = MailHelper.GetCurrentTimeZoneByRegion(currentTime);
+                var MeetingEndDateWithZone = MailHelper.GetTimeZoneDBObject(fullDateEnd, OriginalMeeting.timeZone);
+                timezone = MailHelper.GetCurrentTimeZoneByRegion(MeetingEndDateWithZone);
                 fullEnddateUTC = MailHelper.GetUtcTime(fullDateEnd, timezone);
 
                ManageData.WriteLog("DuplicateMeeting function and exception "+ exce.Message + " ");
             }
-            var med = new Meeting
+            var newMeeting = new Meeting
             {
                 Duration = OriginalMeeting.Duration,
                 StartDate = fullDateStart,
@@ -378,12 +372,12 @@ namespace Portals.Models
 
             };
             // RecurrenceId is set to the occurrence's local start time.
-            med.RecurrenceId = med.StartDate;
-            _unitOfWork.DoWork.Add(med);
+            newMeeting.RecurrenceId = newMeeting.StartDate;
+            _unitOfWork.DoWork.Add(newMeeting);
             _unitOfWork.SaveResult();
             var OldMeetingParticipants = _ParticipateMeetingunitOfWork.DoWork.List(c => c.MeetingId == meetingId);
-            DuplicateParticpants(OldMeetingParticipants, med.Id);
-            return med;
+            DuplicateParticpants(OldMeetingParticipants, newMeeting.Id);
+            return newMeeting;
         }
 
         List<Participate> GetParticipatesByMeetingId(int Id)
@@ -423,7 +417,7 @@ namespace Portals.Models
 
         RecurringMeeting RegisterRecurring(Invitation inv, int MeetingId)
         {
-            var MeetingrReccurring = new RecurringMeeting
+            var meetingRecurring = new RecurringMeeting
             {
                 ByDay = inv.RecurrenceRule.ByDay,
                 Frequancy = inv.RecurrenceRule.Frequancy,
@@ -438,14 +432,14 @@ namespace Portals.Models
             // methods fill in their default horizon.
             if (inv.RecurrenceRule.UntilDate.Ticks != 0)
             {
-                MeetingrReccurring.UntilDate = inv.RecurrenceRule.UntilDate;
+                meetingRecurring.UntilDate = inv.RecurrenceRule.UntilDate;
             }
 
 
 
-            _RecurrenceMeetingunitOfWork.DoWork.Add(MeetingrReccurring);
+            _RecurrenceMeetingunitOfWork.DoWork.Add(meetingRecurring);
             _RecurrenceMeetingunitOfWork.SaveResult();
-            return MeetingrReccurring;
+            return meetingRecurring;
         }
 
         void DeleteRecurring(int MeetingId)
