@@ -19,27 +19,27 @@ namespace Portals.Models
             Result.Meeting = _unitOfWork.DoWork.FirstOrDefault(c => c.formId == formId);
 
             var MeetingUsers = _unitOfWorkParticpantMeeting.DoWork.List(c => c.MeetingId == Result.Meeting.Id);
-            var HealthStatusParticipates = MeetingUsers.Count(c => c.SubmitDate.HasValue);
+            var SubmittedParticipates = MeetingUsers.Count(c => c.SubmitDate.HasValue);
             var NotThereParticipates = MeetingUsers.Count(c => c.IsMeetingStartOnTimeAnswer == "I wasn't there");
 
             var OrganziserAndRequired = MeetingUsers.Count(c => c.ParticpantRole == "Organizer" || c.ParticpantRole == "Required");
             var OptionalSubmitted = MeetingUsers.Count(c => c.ParticpantRole == "Optional" && c.SubmitDate.HasValue);
-            var AttendedParticipates = HealthStatusParticipates - NotThereParticipates;
+            var AttendedParticipates = SubmittedParticipates - NotThereParticipates;
 
-            Result.SubmittedParticpant = HealthStatusParticipates;
+            Result.SubmittedParticpant = SubmittedParticipates;
 
-            decimal FinalScore = 0m;
+            decimal MeetingCompletion = 0m;
             // The denominator counts organizers and required participants whether or not they
             // answered, plus optional participants only if they submitted. When it is zero,
             // completion is 100. For example, 3 required and 1 optional submitter with 3
             // submissions gives 3*100/4 = 75.0.
             if (OrganziserAndRequired + OptionalSubmitted == 0)
-                FinalScore = 100;
+                MeetingCompletion = 100;
             else
-                FinalScore = Math.Round((decimal)(HealthStatusParticipates * 100) /(decimal)( OrganziserAndRequired + OptionalSubmitted), 1);
+                MeetingCompletion = Math.Round((decimal)(SubmittedParticipates * 100) /( OrganziserAndRequired + OptionalSubmitted), 1);
 
-            Result.MeetingCompletion = FinalScore;
-            Result.IsAllSubmitted = MeetingUsers.Count() == HealthStatusParticipates;
+            Result.MeetingCompletion = MeetingCompletion;
+            Result.IsAllSubmitted = MeetingUsers.Count() == SubmittedParticipates;
             Result.TotalParticpant = MeetingUsers.Select(c => c.Participate).ToList();
             Result.TotalParticipates = MeetingUsers.Count();
 
@@ -48,7 +48,7 @@ namespace Portals.Models
             // This is the share of submitters who wrote a non-blank magic wand answer, rounded to
             // a whole percent and kept as a string. For example, 2 of 5 gives "40". With no
             // submitter the divisor is 1, so the share is "0" rather than NaN.
-            var magicprencatage = Math.Round(((MeetingUsers.Where(c => c.MissingMeetingAnswer != null && c.MissingMeetingAnswer.Trim().Length > 0).Count()) / (double)Math.Max(1, MeetingUsers.Where(c => c.SubmitDate.HasValue).Count())) * 100).ToString();
+            var magicWandPercentage = Math.Round(((MeetingUsers.Where(c => c.MissingMeetingAnswer != null && c.MissingMeetingAnswer.Trim().Length > 0).Count()) / (double)Math.Max(1, MeetingUsers.Where(c => c.SubmitDate.HasValue).Count())) * 100).ToString();
 
             Result.HasMagicWand = MeetingUsers.Count(c => c.MissingMeetingAnswer != null) != 0;
 
@@ -76,10 +76,10 @@ namespace Portals.Models
 
             // The text is compared with "0", so any rounded share of zero selects the "no
             // reflections" message.
-            if (magicprencatage == "0")
+            if (magicWandPercentage == "0")
                 Result.MagicWand = Templates.TdTemplateGenerator("myMagic", true, "There were no magic wand reflections.");
             else
-                Result.MagicWand = Templates.TdTemplateGenerator("myMagic", true, $"{magicprencatage}% added Magic Wand reflections.");
+                Result.MagicWand = Templates.TdTemplateGenerator("myMagic", true, $"{magicWandPercentage}% added Magic Wand reflections.");
 
             // Trends and the common feeling are only added for meeting types other than one-to-one
             // that have a type set. They look across occurrences sharing the same MeetingID.
@@ -101,13 +101,13 @@ namespace Portals.Models
             // The count is floored at 1 so it can be used as a divisor without dividing by zero.
             Result.ActualInMeetingParticpantCount = Result.ActualInMeetingParticpantCount == 0 ? 1 : Result.ActualInMeetingParticpantCount;
 
-            var nonSGInMeetingWithAnswer = MeetingUsers.Count(c => c.EffectiveMeetingAnswer == "Yes" && c.SubmitDate.HasValue);
-            int attendPartipcantforgetThenee = AttendedParticipates;
-            if (attendPartipcantforgetThenee <= 0)
-                attendPartipcantforgetThenee = 1;
+            var gotWhatTheyNeedCount = MeetingUsers.Count(c => c.EffectiveMeetingAnswer == "Yes" && c.SubmitDate.HasValue);
+            int attendedDivisor = AttendedParticipates;
+            if (attendedDivisor <= 0)
+                attendedDivisor = 1;
 
             // For example, 3 "Yes" answers out of 4 attended gives 75.0.
-            Result.overallGetTheyNeed = (Math.Round(nonSGInMeetingWithAnswer * (decimal)100 / (decimal)attendPartipcantforgetThenee, 1));
+            Result.overallGetTheyNeed = (Math.Round(gotWhatTheyNeedCount * 100m / attendedDivisor, 1));
 
 
             // overallMeetingStartOnTime
@@ -118,8 +118,8 @@ namespace Portals.Models
             }
             else
             {
-                var nonSGInMeetingWithOnTime = MeetingUsers.Count(c => c.IsMeetingStartOnTimeAnswer == "Yes" && c.IsInMeeting.Value);
-                Result.overallMeetingStartOnTime = (Math.Round(nonSGInMeetingWithOnTime * (decimal)100 / (decimal)AttendedParticipates, 1));
+                var startedOnTimeCount = MeetingUsers.Count(c => c.IsMeetingStartOnTimeAnswer == "Yes" && c.IsInMeeting.Value);
+                Result.overallMeetingStartOnTime = (Math.Round(startedOnTimeCount * 100m / AttendedParticipates, 1));
             }
 
 
@@ -133,7 +133,7 @@ namespace Portals.Models
             }
             else if(Result.TotalParticipates >= 10 && Result.TotalParticipates < 25)
             {
-                 var percentage = Math.Round(((decimal)Result.SubmittedParticpant / (decimal)Result.TotalParticipates) * 100, 1);
+                 var percentage = Math.Round(((decimal)Result.SubmittedParticpant / Result.TotalParticipates) * 100, 1);
                 Result.MeetingCanSendReport = percentage >= 20 ? true : false;
                  
             }
@@ -147,7 +147,6 @@ namespace Portals.Models
             // The window runs from local midnight two months back. Only non-cancelled recurring
             // occurrences with a form are included.
             var startDay = DateTime.Today.AddMonths(-2);
-            var endDate = DateTime.UtcNow;
 
             var emojiKeyWordstring = "";
             var emojiKeyWord = "";
@@ -244,7 +243,7 @@ namespace Portals.Models
                             }
                             else
                             {
-                                winningStringReturn = winningString.Remove(0, 1); ;
+                                winningStringReturn = winningString.Remove(0, 1);
                             }
                             
 
@@ -267,11 +266,10 @@ namespace Portals.Models
         protected (string, string) QuickStats(string meetingid)
         {
             var startDay = DateTime.Today.AddMonths(-2);
-            var endDate = DateTime.UtcNow;
             int MeetingTimeTotalScore = 0;
             int EffectiveMeetingTotalScore = 0;
-            int TotalParticpantCaravan = 0;
-            int TotalParticpantRejoined = 0;
+            int TotalParticpantAnswers = 0;
+            int TotalParticpantNotThere = 0;
             using (var context = new Entity(ManageData.GetSqlConnectionString("Entity")))
             {
                 // Only submitted answers from non-cancelled recurring occurrences with a form
@@ -285,27 +283,27 @@ namespace Portals.Models
                                   meeting.formId != null
                                   select new { meeting, meetingUser };
 
-           var getMeetingids = queryResult.Select(c => new {meetingUser = c.meetingUser }).ToList();
+           var submittedAnswers = queryResult.Select(c => new {meetingUser = c.meetingUser }).ToList();
 
-                TotalParticpantCaravan = getMeetingids.Count();
+                TotalParticpantAnswers = submittedAnswers.Count();
 
-                MeetingTimeTotalScore = getMeetingids.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == "Yes" ? 1 : 0);
+                MeetingTimeTotalScore = submittedAnswers.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == "Yes" ? 1 : 0);
 
-                TotalParticpantRejoined = getMeetingids.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0);
+                TotalParticpantNotThere = submittedAnswers.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0);
 
-                EffectiveMeetingTotalScore = getMeetingids.Sum(c => c.meetingUser.EffectiveMeetingAnswer == null ? 0 : c.meetingUser.EffectiveMeetingAnswer.Equals("Yes") ? 1 : 0);
+                EffectiveMeetingTotalScore = submittedAnswers.Sum(c => c.meetingUser.EffectiveMeetingAnswer == null ? 0 : c.meetingUser.EffectiveMeetingAnswer.Equals("Yes") ? 1 : 0);
                 
 
             }
 
-            var Score = Math.Round(((double)MeetingTimeTotalScore / (double)(TotalParticpantCaravan - TotalParticpantRejoined)) * 100);
-            var magicWandScore = Math.Round(((double)EffectiveMeetingTotalScore / (double)(TotalParticpantCaravan - TotalParticpantRejoined)) * 100);
+            var onTimeScore = Math.Round(((double)MeetingTimeTotalScore / (TotalParticpantAnswers - TotalParticpantNotThere)) * 100);
+            var whatTheyNeededScore = Math.Round(((double)EffectiveMeetingTotalScore / (TotalParticpantAnswers - TotalParticpantNotThere)) * 100);
         
-            var ts = Score.ToString() != "NaN" ? Score.ToString() : "0";
+            var onTime = onTimeScore.ToString() != "NaN" ? onTimeScore.ToString() : "0";
 
-            var mg = magicWandScore.ToString() != "NaN" ? magicWandScore.ToString() : "0";
+            var whatTheyNeeded = whatTheyNeededScore.ToString() != "NaN" ? whatTheyNeededScore.ToString() : "0";
 
-            return (ts,mg);
+            return (onTime,whatTheyNeeded);
 
         }
 
@@ -456,10 +454,10 @@ namespace Portals.Models
 
             var MeetingUsers = _unitOfWorkParticpantMeeting.DoWork.List(c => c.MeetingId == Meeting.Id);
 
-            var HealthStatusParticipates = MeetingUsers.Count(c => c.SubmitDate.HasValue);
+            var SubmittedParticipates = MeetingUsers.Count(c => c.SubmitDate.HasValue);
 
             // This also returns true when the meeting has no participant rows.
-            return MeetingUsers.Count() == HealthStatusParticipates;
+            return MeetingUsers.Count() == SubmittedParticipates;
 
         }
         public bool IsFinalReportNotSent(string formId)

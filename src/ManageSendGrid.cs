@@ -41,7 +41,6 @@ namespace Portals.Models
             // helpers it calls read CampaginObject and the participant list.
             this.Participants = resultModel.TotalParticpant;
             this.meetingObject = resultModel.Meeting;
-            var date = this.meetingObject.StartDate.Value.ToString("MM/dd/yy");
 
             this.CampaginObject = resultModel;
             this.SatisficationValue = 0;
@@ -78,7 +77,6 @@ namespace Portals.Models
                 this.UpdateSGFinalReportMessageIdToUser(userReport.Id, this.meetingObject.Id, messageId);
             }
 
-            var meetingManagement = new ManageMeetings();
             // The meeting is closed only after the send loop finishes. If a send throws partway
             // through, the meeting stays open and the earlier recipients are mailed again on the
             // next run.
@@ -174,37 +172,37 @@ namespace Portals.Models
         private string GetBarometerState(decimal val)
         {
             string result = string.Empty;
-            if (val >= (decimal)0 && val <= (decimal)8.2)
+            if (val >= 0m && val <= 8.2m)
             {
                 result = "1";
             }
 
-            if (val > (decimal)8.2 && val <= (decimal)9.4)
+            if (val > 8.2m && val <= 9.4m)
             {
                 result = "2";
             }
 
-            if (val > (decimal)9.4 && val <= (decimal)10)
+            if (val > 9.4m && val <= 10m)
             {
                 result = "3";
             }
 
-            if (val > (decimal)10 && val <= (decimal)11.2)
+            if (val > 10m && val <= 11.2m)
             {
                 result = "4";
             }
 
-            if (val > (decimal)11.2 && val <= (decimal)12.9)
+            if (val > 11.2m && val <= 12.9m)
             {
                 result = "5";
             }
 
-            if (val > (decimal)12.9 && val <= (decimal)14.4)
+            if (val > 12.9m && val <= 14.4m)
             {
                 result = "6";
             }
 
-            if (val > (decimal)14.4 && val <= (decimal)16)
+            if (val > 14.4m && val <= 16m)
             {
                 result = "7";
             }
@@ -244,7 +242,7 @@ namespace Portals.Models
                 { "Stuck", 2 },
                 {"Overwhelmed", 2},
                 {"Disengaged", 2},
-                {"Fine", (decimal)2.5},
+                {"Fine", 2.5m},
                 {"Productive", 6},
                 {"Curious", 6},
                 {"Energized", 6}
@@ -291,8 +289,6 @@ namespace Portals.Models
             bool allquestionNoAnswer = results.All(x => x.QuestionsNotAnswerAnswer1to1 != null && x.QuestionsNotAnswerAnswer1to1.ToUpper() == "YES");
             bool allquestionYesAnswer = results.All(x => x.QuestionsNotAnswerAnswer1to1 != null && x.QuestionsNotAnswerAnswer1to1.ToUpper() == "NO");
             bool anyquestionNoAnswer = results.Any(x => x.QuestionsNotAnswerAnswer1to1 == null);
-            bool anyquestionYesAnswer = results.Any(x => x.QuestionsNotAnswerAnswer1to1 != null && x.QuestionsNotAnswerAnswer1to1.ToUpper() == "YES");
-            bool anyquestionNoAnswer2 = results.Any(x => x.QuestionsNotAnswerAnswer1to1 != null && x.QuestionsNotAnswerAnswer1to1.ToUpper() == "NO");
 
             // When nobody said YES but someone said NO, or when no answer is any of the three
             // recognised values, the branch is forced into the "not advanced" path.
@@ -500,8 +496,6 @@ namespace Portals.Models
 
             if (this.templateType == TemplateType.finalReport)
             {
-                var SatisifiedParticip = this.CampaginObject.ScoresParticpant.Where(c => !string.IsNullOrEmpty(c.MeetingFeelingAnswer));
-
                 // Over 12 participants, the header and the participant list are removed
                 // completely. For 12 or fewer, only the header markers are removed and the list is
                 // expanded per person.
@@ -519,8 +513,7 @@ namespace Portals.Models
                 // This runs after tag parsing, so [MEETINGSATISFICATION] must not be consumed by
                 // ParseTags.
                 this.SatisficationValue = this.GetSatisficationValue(this.CampaginObject.ScoresParticpant);
-                var stateSartic = this.GetBarometerState(this.SatisficationValue);
-                Content = Content.Replace("[MEETINGSATISFICATION]", stateSartic);
+                Content = Content.Replace("[MEETINGSATISFICATION]", this.GetBarometerState(this.SatisficationValue));
             }
 
             return Content;
@@ -638,7 +631,7 @@ namespace Portals.Models
             // one run only if the scheduler runs about every 10 seconds. The UTC ends are compared
             // with the UTC time.
             var utcNow = DateTime.UtcNow;
-            var _meetingsWarpupSent = _unitOfWork.DoWork.List(c =>
+            var _meetingsWrapupNotSent = _unitOfWork.DoWork.List(c =>
                  EntityFunctions.AddSeconds(c.EnddateUTC.Value, 10) >= utcNow &&
                   c.EnddateUTC.Value <= utcNow &&
                   string.IsNullOrEmpty(c.formId)
@@ -702,7 +695,7 @@ namespace Portals.Models
 
 
             // Wrap-up alerts are sent after the report loop, and not inside the database context.
-            foreach (var item in _meetingsWarpupSent)
+            foreach (var item in _meetingsWrapupNotSent)
             {
                 this.SendMails(notificationConstList, item);
             }

@@ -23,9 +23,9 @@ namespace Portals.Models
 
         private string DeleteStringRange(string content, string Start, string End)
         {
-            int PTQuestionStartIndex = content.IndexOf(Start);
-            int PTQuestionEndIndex = content.IndexOf(End) - PTQuestionStartIndex;
-            return content.Remove(PTQuestionStartIndex, PTQuestionEndIndex + End.Length);
+            int startIndex = content.IndexOf(Start);
+            int length = content.IndexOf(End) - startIndex;
+            return content.Remove(startIndex, length + End.Length);
         }
 
         string GetChoices(List<Participate> participates)
@@ -118,10 +118,10 @@ namespace Portals.Models
         }
         TypeFormModelResult BuildForm(int id)
         {
-            Meeting mt = _unitOfWork.DoWork.Find(id);
-            string Json=mt.isFewParticpants.Value? Configuration.Instance["1_TYPEFORM_JSON"]: Configuration.Instance["TYPEFORM_JSON"];
+            Meeting meetingObject = _unitOfWork.DoWork.Find(id);
+            string Json=meetingObject.isFewParticpants.Value? Configuration.Instance["1_TYPEFORM_JSON"]: Configuration.Instance["TYPEFORM_JSON"];
             List<Participate> _Participants = _unitOfWorkParticpantMeeting.DoWork.
-               List(c => c.MeetingId == mt.Id).Select(c => c.Participate).ToList();
+               List(c => c.MeetingId == meetingObject.Id).Select(c => c.Participate).ToList();
             _Participants.Remove(_Participants.Find(c => c.Email == "meetings@mail.example"));
             if (_Participants.Count <= 0)
             {
@@ -129,18 +129,18 @@ namespace Portals.Models
                 return null;
             }
             
-            string participants=GetChoices(_Participants);
+            string choices=GetChoices(_Participants);
 
-            Json = Json.Replace("<CHOICES>" , participants);
-            Json = Json.Replace("<TITLE>", string.IsNullOrEmpty(mt.Subject)? "Meeting" : HttpUtility.JavaScriptStringEncode(mt.Subject));
+            Json = Json.Replace("<CHOICES>" , choices);
+            Json = Json.Replace("<TITLE>", string.IsNullOrEmpty(meetingObject.Subject)? "Meeting" : HttpUtility.JavaScriptStringEncode(meetingObject.Subject));
 
-            if (mt.isFewParticpants.Value)
+            if (meetingObject.isFewParticpants.Value)
             {
-                Json = Json.Replace("<MeetingInfo>", "It's time to wrap-up  the " + HttpUtility.JavaScriptStringEncode(mt.Subject) + ".");
+                Json = Json.Replace("<MeetingInfo>", "It's time to wrap-up  the " + HttpUtility.JavaScriptStringEncode(meetingObject.Subject) + ".");
             }
             else
             {
-                Json = Json.Replace("<MeetingInfo>", "It's time to wrap-up  the " + HttpUtility.JavaScriptStringEncode(mt.Subject) + ".");
+                Json = Json.Replace("<MeetingInfo>", "It's time to wrap-up  the " + HttpUtility.JavaScriptStringEncode(meetingObject.Subject) + ".");
                 if (_Participants.Count > 12)
                 {
                     Json = DeleteStringRange(Json, "[PARTICPANTQUESTIONSTART]", "[PARTICPANTQUESTIONEND]");
@@ -154,11 +154,11 @@ namespace Portals.Models
             var result=TypeFormAPI.BuildNew(Json);
             if (result.IsNotNull()&&!string.IsNullOrEmpty(result.id))
             {
-                mt.SurvayLink = result._links.display;
-                mt.formId = result.id;
-                _unitOfWork.DoWork.Edit(mt);
+                meetingObject.SurvayLink = result._links.display;
+                meetingObject.formId = result.id;
+                _unitOfWork.DoWork.Edit(meetingObject);
                 _unitOfWork.SaveResult();
-                TypeFormAPI.BuildWebHook(result.id, mt.isFewParticpants??false);
+                TypeFormAPI.BuildWebHook(result.id, meetingObject.isFewParticpants??false);
             }
             return result;
         }

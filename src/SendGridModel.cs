@@ -49,12 +49,12 @@ namespace Portals.Models
             string result = "";
             foreach (int? particpntid in ParticpantIds)
             {
-                MeetingUser mu = _resultModel.AllInMeetingParticpants.Where(c => c.ParticipateId == particpntid && c.MeetingId == meetingid).FirstOrDefault();
-                if (mu is null)
+                MeetingUser meetingUser = _resultModel.AllInMeetingParticpants.Where(c => c.ParticipateId == particpntid && c.MeetingId == meetingid).FirstOrDefault();
+                if (meetingUser is null)
                     continue;
-                if (!string.IsNullOrEmpty(mu.MissingMeetingAnswer?.Trim()))
+                if (!string.IsNullOrEmpty(meetingUser.MissingMeetingAnswer?.Trim()))
                 {
-                    result += "<li style=''>\"" + WebUtility.HtmlEncode(mu.MissingMeetingAnswer) + "\"</li>";
+                    result += "<li style=''>\"" + WebUtility.HtmlEncode(meetingUser.MissingMeetingAnswer) + "\"</li>";
                 }
             }
             if (string.IsNullOrEmpty(result) )
@@ -142,7 +142,7 @@ namespace Portals.Models
             to.Add(new To { email = _Participant.Email, name = _Participant.Name });
             string date = meetingObject.StartDate.Value.ToString("MM/dd/yy");
             string time = meetingObject.StartDate.Value.ToString("hh:mmtt");
-            subject = _templatetype == 0 ? "STRETCH Wrap-Up :  " + meetingObject.Subject + " on " + date + " at " + time : 
+            subject = _templatetype == TemplateType.survey ? "STRETCH Wrap-Up :  " + meetingObject.Subject + " on " + date + " at " + time : 
                 " STRETCH Report :  " + date + " "+ meetingObject.Subject;
             personalizations.Add(new Personalization(to));
             reply_to.email=Configuration.Instance["EMAIL"];

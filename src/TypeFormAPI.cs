@@ -76,7 +76,7 @@ namespace Portals.Models
             // neither checked nor reported.
             try
             {
-                IRestResponse response = client.Execute(request);
+                client.Execute(request);
             }
             catch (Exception ex)
             {
@@ -119,7 +119,7 @@ namespace Portals.Models
             request.AddHeader("Authorization", "Bearer <TYPEFORM_API_TOKEN>");
             request.AddHeader("Cookie", "__cfduid=<CLOUDFLARE_COOKIE>; device_view=full");
             request.AddParameter("application/json", "", ParameterType.RequestBody);
-            IRestResponse response = client.Execute(request);
+            client.Execute(request);
         }
         /// <summary>
         /// Sends the configured EXPIRE_TYPEFORM JSON with its placeholders filled in as a full PUT,
@@ -144,7 +144,7 @@ namespace Portals.Models
                 request.AddHeader("Authorization", "Bearer <TYPEFORM_API_TOKEN>");
                 request.AddHeader("Cookie", "__cfduid=<CLOUDFLARE_COOKIE>; device_view=full");
                 request.AddParameter("application/json", block, ParameterType.RequestBody);
-                IRestResponse response = client.Execute(request);
+                client.Execute(request);
         }
 
         /// <summary>
@@ -166,11 +166,11 @@ namespace Portals.Models
                 IRestResponse response = client.Execute(request);
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    var Response = JsonConvert.DeserializeObject<dynamic>(response.Content);
-                    var responses = (IEnumerable<dynamic>)Response.items;
+                    var body = JsonConvert.DeserializeObject<dynamic>(response.Content);
+                    var responses = (IEnumerable<dynamic>)body.items;
                     // Null when no response carries the token; any failure below is logged and
                     // also yields null, so callers cannot tell "not found" from "error".
-                    return responses.Cast<dynamic>().FirstOrDefault(p => p.token == token);
+                    return responses.FirstOrDefault(p => p.token == token);
                 }
                 
                 return null;

@@ -31,7 +31,7 @@ namespace Portals.Models
             // gets that group once. For example, Admin, Admin and Sales become "Admin,Sales".
             string[] permissions = applicationDb.UserPermissions.Where(c => c.UserId == this.Id).Select(x => x.Permission.GroupName).Distinct().ToArray();
             applicationDb.Dispose();
-            var permissionList = string.Join(",", permissions.ToArray());
+            var permissionList = string.Join(",", permissions);
             // This claim is always added, even when the user has no permissions.
             userIdentity.AddClaim(new Claim("GroupNames", permissionList));
 

@@ -32,7 +32,7 @@ namespace ManagmentLibrary.Repository.Helper
             "Energized"
         };
 
-        protected IUnitOfWork<MeetingUser> _unitOfWorParticipantkMeeting;
+        protected IUnitOfWork<MeetingUser> _unitOfWorkParticipantMeeting;
         protected IUnitOfWork<Meeting> _unitOfWorkMeeting;
 
         private FinalResultModel _resultModel;
@@ -40,7 +40,7 @@ namespace ManagmentLibrary.Repository.Helper
 
         public FinalReportFields()
         {
-            _unitOfWorParticipantkMeeting = new UnitOfWork<MeetingUser>(new Entity(ManageData.GetSqlConnectionString("Entity")), "");
+            _unitOfWorkParticipantMeeting = new UnitOfWork<MeetingUser>(new Entity(ManageData.GetSqlConnectionString("Entity")), "");
             _unitOfWorkMeeting = new UnitOfWork<Meeting>(new Entity(ManageData.GetSqlConnectionString("Entity")), "");
         }
 
@@ -57,15 +57,14 @@ namespace ManagmentLibrary.Repository.Helper
 
         public string GetDurationForParticipant(int ParticipantId)
         {
-            DateTime firstDayofMotn = Extensions.CurrentMonth(DateTime.Now);
-            var now = DateTime.UtcNow;
+            DateTime firstDayOfMonth = Extensions.CurrentMonth(DateTime.Now);
 
             using (Entity db = new Entity(ManageData.GetSqlConnectionString("Entity")))
             {
                 // Only submitted answers to meetings that have a form and started on or after the
                 // month start count. A null Duration adds 0 minutes.
                 var meetingTime = db.Meetings.Join(db.MeetingUsers, meeting => meeting.Id, meetingUser => meetingUser.MeetingId, (meeting, meetingUser) => new { meeting, meetingUser })
-                   .Where(h => h.meeting.StartDate >= firstDayofMotn && h.meetingUser.ParticipateId == ParticipantId && h.meetingUser.SubmitDate != null && h.meeting.formId!=null)
+                   .Where(h => h.meeting.StartDate >= firstDayOfMonth && h.meetingUser.ParticipateId == ParticipantId && h.meetingUser.SubmitDate != null && h.meeting.formId!=null)
                    .Select(h => new { h.meeting, h.meetingUser }).ToList();
 
                 var totalDurationInMinutes = meetingTime.Sum(c => c.meeting.Duration ?? 0);
@@ -132,7 +131,7 @@ namespace ManagmentLibrary.Repository.Helper
 
             // The window starts two calendar months before today and is compared with the submit
             // date, not the meeting date.
-            var meeetingFellingSelected = _unitOfWorParticipantkMeeting
+            var meetingFeelingSelected = _unitOfWorkParticipantMeeting
                    .DoWork
                    .List(c => c.ParticipateId == _ParticipantId && !string.IsNullOrEmpty(c.MeetingFeelingAnswer) && c.SubmitDate.HasValue && c.SubmitDate >= earlierDateCondition).Select(c =>c.MeetingFeelingAnswer)
                    .ToList();
@@ -140,14 +139,14 @@ namespace ManagmentLibrary.Repository.Helper
             // Each answer may hold several feelings separated by ';'. Joining and splitting again
             // flattens them into one list, so "Fine;Curious" and "Fine" give Fine twice and
             // Curious once.
-            var joinedEmoji = string.Join(";", meeetingFellingSelected).Split(';');
+            var joinedEmoji = string.Join(";", meetingFeelingSelected).Split(';');
 
             // Ties are kept. Every feeling whose count equals the top count is listed below.
             var orderByEmoji = joinedEmoji.GroupBy(c => c).Select(c => new { Key = c.Key, count = c.Count() }).OrderByDescending(c => c.count);
 
             var firstOrDefault = orderByEmoji.FirstOrDefault();
 
-            string m = "";
+            string feelings = "";
             int count = 0;
             foreach (var item in orderByEmoji)
             {
@@ -158,21 +157,21 @@ namespace ManagmentLibrary.Repository.Helper
            
                 count += 1;
 
-                // Each entry adds ' , "Name"'. For two ties m becomes ' , "Fine" , "Curious"'.
-                m+= " , \"" + WebUtility.HtmlEncode(item.Key) + "\"";
+                // Each entry adds ' , "Name"'. For two ties feelings becomes ' , "Fine" , "Curious"'.
+                feelings+= " , \"" + WebUtility.HtmlEncode(item.Key) + "\"";
             }
             if (count>1)
             {
                 // Changes the last comma into "and ", giving ' , "Fine" and  "Curious"'.
-                int place = m.LastIndexOf(",");
-                m = m.Remove(place, 1).Insert(place, "and ");
+                int place = feelings.LastIndexOf(",");
+                feelings = feelings.Remove(place, 1).Insert(place, "and ");
             }
             
             // Remove(1, 2) drops the ", " after the leading space, so the list reads ' "Fine" and
             // "Curious"'. Singular and plural wording depend on the tie count.
-            var send = count > 1 ? "Over the past three months, the feelings I have reported the most in my Stretch Wrap-Ups have been " + m.Remove(1, 2) : "Over the past three months, the feeling I have reported the most in my Stretch Wrap-Ups has been " + m.Remove(1, 2); 
+            var feelingText = count > 1 ? "Over the past three months, the feelings I have reported the most in my Stretch Wrap-Ups have been " + feelings.Remove(1, 2) : "Over the past three months, the feeling I have reported the most in my Stretch Wrap-Ups has been " + feelings.Remove(1, 2); 
 
-            _content = _content.Replace("[FEELINGEMOJI]", meeetingFellingSelected.Count == 0? "Over the past three months, the feeling I have reported the most in my Stretch Wrap-Ups has been 'There is no sentiment'"  : send);
+            _content = _content.Replace("[FEELINGEMOJI]", meetingFeelingSelected.Count == 0? "Over the past three months, the feeling I have reported the most in my Stretch Wrap-Ups has been 'There is no sentiment'"  : feelingText);
 
             return _content;
         }
@@ -211,15 +210,12 @@ namespace ManagmentLibrary.Repository.Helper
             {
                 foreach (var aItem in item)
                 {
-                    var OnlyTheLastest = _content.Contains("[" + aItem + "THUMBUPSVOTE]");
                     _content = _content.Replace("[" + aItem + "THUMBUPSVOTE]", Templates.Like(true));
                 }
             }
 
             foreach (var item in allMeetingParticipant)
             {
-
-                var OnlyTheLastest2 = _content.Contains("[" + item.Participate.Name + "THUMBUPSVOTE]");
 
                 _content = _content.Replace("[" + item.Participate.Name + "THUMBUPSVOTE]", Templates.Like(false));
 
@@ -233,11 +229,9 @@ namespace ManagmentLibrary.Repository.Helper
         /// Scores above 6 count as effective. Example: 3 led meetings scoring 8, 5 and 7 give
         /// round(2/3*100) = 67.
         /// </summary>
-        public string GetTeamEffectivenessParticipant2(int _ParticipantId)
+        public string GetTeamEffectivenessByScoreParticipant(int _ParticipantId)
         {
             var earlierDate = DateTime.Today.AddMonths(-2);
-
-            var now = DateTime.UtcNow.AddMinutes(-5);
 
             int CountLeaded = 0, CountStarted = 0, CountInvitedCounter = 0, CountInvitedSumStarted = 0, leadCounter = 0, inviteeCounter = 0;
             using (Entity db = new Entity(ManageData.GetSqlConnectionString("Entity")))
@@ -246,30 +240,30 @@ namespace ManagmentLibrary.Repository.Helper
                    .Where(h => h.meeting.StartDate >= earlierDate && h.meetingUser.ParticipateId == _ParticipantId && h.meetingUser.SubmitDate != null && h.meeting.isFewParticpants!=true && h.meeting.formId != null)
                    .Select(h => new { h.meeting, h.meetingUser }).ToList();
 
-                var listDocument = meetingTime.Select(c => new
+                var meetingUsers = meetingTime.Select(c => new
                 {
                     meetingUser = c.meetingUser
 
                 }).ToList();
 
-                foreach (var document in listDocument)
+                foreach (var row in meetingUsers)
                 {
 
-                    if (document.meetingUser != null)
+                    if (row.meetingUser != null)
                     {
-                        if (document.meetingUser.IsOrganizer)
+                        if (row.meetingUser.IsOrganizer)
                         {
                             leadCounter += 1;
 
-                            CountLeaded = CountLeaded + (document.meetingUser.MeetingScore> 6.0M  ? 1 : 0);
-                            CountStarted = CountStarted + (document.meetingUser.MeetingScore <7.0M ? 1 : 0);
+                            CountLeaded = CountLeaded + (row.meetingUser.MeetingScore> 6.0M  ? 1 : 0);
+                            CountStarted = CountStarted + (row.meetingUser.MeetingScore <7.0M ? 1 : 0);
                         }
                         else
                         {
                             inviteeCounter += 1;
 
-                            CountInvitedCounter = CountInvitedCounter + (document.meetingUser.MeetingScore > 6.0M  ? 1 : 0);
-                            CountInvitedSumStarted = CountInvitedSumStarted + (document.meetingUser.MeetingScore < 7.0M  ? 1 : 0);
+                            CountInvitedCounter = CountInvitedCounter + (row.meetingUser.MeetingScore > 6.0M  ? 1 : 0);
+                            CountInvitedSumStarted = CountInvitedSumStarted + (row.meetingUser.MeetingScore < 7.0M  ? 1 : 0);
 
                         }
                     }
@@ -293,7 +287,7 @@ namespace ManagmentLibrary.Repository.Helper
 
         public string GetTeamEffectivenessParticipant(int _ParticipantId)
         {
-            var firstDayofMotn = DateTime.Today.AddMonths(-2);
+            var earlierDate = DateTime.Today.AddMonths(-2);
 
             int CountLeaded = 0;
             int CountStarted = 0;
@@ -304,7 +298,7 @@ namespace ManagmentLibrary.Repository.Helper
             using (Entity db = new Entity(ManageData.GetSqlConnectionString("Entity")))
             {
                 var meetingTime = db.Meetings.Join(db.MeetingUsers, meeting => meeting.Id, meetingUser => meetingUser.MeetingId, (meeting, meetingUser) => new { meeting, meetingUser })
-                   .Where(h => h.meeting.StartDate >= firstDayofMotn && h.meetingUser.ParticipateId == _ParticipantId && h.meetingUser.SubmitDate != null && h.meeting.isFewParticpants!=true && h.meeting.formId != null)
+                   .Where(h => h.meeting.StartDate >= earlierDate && h.meetingUser.ParticipateId == _ParticipantId && h.meetingUser.SubmitDate != null && h.meeting.isFewParticpants!=true && h.meeting.formId != null)
                    .Select(h => new { h.meeting, h.meetingUser }).ToList();
 
                 var meetingsListLeaded = meetingTime.Where(c => c.meetingUser.IsOrganizer).ToList();
@@ -314,7 +308,7 @@ namespace ManagmentLibrary.Repository.Helper
                 {
                     // Loads every participant row of the meeting, not just this participant's.
                     // This is one query per meeting.
-                    var totalThatMeeting = _unitOfWorParticipantkMeeting.DoWork.List(c => c.MeetingId == item.meeting.Id).ToList();
+                    var totalThatMeeting = _unitOfWorkParticipantMeeting.DoWork.List(c => c.MeetingId == item.meeting.Id).ToList();
 
                     CountLeaded += totalThatMeeting.Select(c => c.IsMeetingStartOnTimeAnswer != null && c.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0).Sum();
 
@@ -326,7 +320,7 @@ namespace ManagmentLibrary.Repository.Helper
                
                 foreach (var item in meetingsListInvited)
                 {
-                    var totalThatMeeting = _unitOfWorParticipantkMeeting.DoWork.List(c => c.MeetingId == item.meeting.Id).ToList();
+                    var totalThatMeeting = _unitOfWorkParticipantMeeting.DoWork.List(c => c.MeetingId == item.meeting.Id).ToList();
 
                     CountInvitedCounter += totalThatMeeting.Select(c => c.IsMeetingStartOnTimeAnswer != null && c.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0).Sum();
 
@@ -400,16 +394,16 @@ namespace ManagmentLibrary.Repository.Helper
             // When the participant has no entry, the list is empty.
             var ParticpantEmojiVal = _resultModel.ParticpantEmoji.FirstOrDefault(c => c.Key == particpantId).Value ?? new List<string>();
 
-            var getEmojiTypeSearch = _resultModel.ParticpantEmoji.Where(c => c.Key != particpantId).Select(c => c.Value).ToList();
-            var count = "";
-            var val = "";
+            var othersEmoji = _resultModel.ParticpantEmoji.Where(c => c.Key != particpantId).Select(c => c.Value).ToList();
+            var mine = "";
+            var others = "";
 
-            count = string.Join(";", ParticpantEmojiVal);
-            foreach (var item in getEmojiTypeSearch)
+            mine = string.Join(";", ParticpantEmojiVal);
+            foreach (var item in othersEmoji)
             {
                 foreach (var aitem in item)
                 {
-                    val += ";" + aitem;
+                    others += ";" + aitem;
                 }
             }
 
@@ -418,42 +412,36 @@ namespace ManagmentLibrary.Repository.Helper
 
             // Surrogate characters (emoji glyphs) and spaces are stripped, so an answer like an
             // emoji followed by " Fine" matches the plain name "Fine" exactly.
-            count = Regex.Replace(count, @"\p{Cs}", "").Trim();
-            count=Regex.Replace(count, " ", "").Trim();
+            mine = Regex.Replace(mine, @"\p{Cs}", "").Trim();
+            mine=Regex.Replace(mine, " ", "").Trim();
 
-            val = Regex.Replace(val, @"\p{Cs}", "").Trim();
-            val=Regex.Replace(val," ", "").Trim();
+            others = Regex.Replace(others, @"\p{Cs}", "").Trim();
+            others=Regex.Replace(others," ", "").Trim();
 
-            var splitValCount = count.Split(';');
-            var splitVal = val.Split(';');
+            var splitMine = mine.Split(';');
+            var splitOthers = others.Split(';');
 
             foreach (var item in EmojiList)
             {
                 // Uses a substring check on the raw values, because they still carry emoji and
                 // spaces. The counts below use exact matches on the cleaned values.
-                var x = ParticpantEmojiVal.Any(c => c.Contains(item));
+                var isMine = ParticpantEmojiVal.Any(c => c.Contains(item));
 
-                if (x)
+                if (isMine)
                 {
-                    var support = splitValCount;
-
-                    var supportVals = splitVal;
-
-                    var itemName = item;
-
                     // Example: if this participant chose Fine once and two others chose it, the
                     // entry is "Fine-3-True".
-                    var total = (support.Count(c => c.Equals(itemName)) + supportVals.Count(c => c.Equals(itemName)));
+                    var total = (splitMine.Count(c => c.Equals(item)) + splitOthers.Count(c => c.Equals(item)));
 
-                    listOfEmojiAndCountVote.Add(new CustomKeyPairValue<string, int, bool>() { Key = item, Value = total, Value2 = x });
+                    listOfEmojiAndCountVote.Add(new CustomKeyPairValue<string, int, bool>() { Key = item, Value = total, Value2 = isMine });
 
                 }
                 else
                 {
 
-                    var total = splitValCount.Count(c => c.Equals( item)) + splitVal.Count(c=> c.Equals( item));
+                    var total = splitMine.Count(c => c.Equals( item)) + splitOthers.Count(c=> c.Equals( item));
 
-                    listOfEmojiAndCountVote.Add(new CustomKeyPairValue<string, int, bool>() { Key = item, Value = total, Value2 = x });
+                    listOfEmojiAndCountVote.Add(new CustomKeyPairValue<string, int, bool>() { Key = item, Value = total, Value2 = isMine });
                 }
 
             }
@@ -465,13 +453,13 @@ namespace ManagmentLibrary.Repository.Helper
         {
             // Uses the participant's name from any of their meeting rows, since votes are stored
             // by name.
-            var myName = _unitOfWorParticipantkMeeting.DoWork.List(c => c.ParticipateId == _participateId).Select(c => c.Participate.Name).FirstOrDefault();
+            var myName = _unitOfWorkParticipantMeeting.DoWork.List(c => c.ParticipateId == _participateId).Select(c => c.Participate.Name).FirstOrDefault();
 
             var count = 0;
 
-            var numberOfEffectiveMeetings = 0;
+            var notThereCount = 0;
 
-            string r = "";
+            string result = "";
             using (Entity db = new Entity(ManageData.GetSqlConnectionString("Entity")))
             {
                 // This has no date window. It covers every submitted, non-cancelled meeting with a
@@ -480,30 +468,30 @@ namespace ManagmentLibrary.Repository.Helper
                    .Where(h => !h.meeting.Status.Equals("CANCELLED") && h.meetingUser.SubmitDate != null && h.meeting.formId != null && h.meetingUser.ParticipateId == _participateId)
                    .Select(h => new { h.meeting, h.meetingUser }).ToList();
 
-                var listDocument = meetingTime.Select(c => new
+                var meetingUsers = meetingTime.Select(c => new
                 {
                     meetingUser = c.meetingUser
 
                 }).ToList();
 
-                count = listDocument != null ? listDocument.Count() : 0;
+                count = meetingUsers != null ? meetingUsers.Count() : 0;
 
                 if (count != 0)
                 {
 
                     // VoteRefId holds voted names. A name inside it, including as part of a longer
                     // name, counts once per meeting.
-                    var numberOfEffectiveMeetingsSum = listDocument.Sum(c => c.meetingUser.VoteRefId == null ? 0 : c.meetingUser.VoteRefId.Contains(myName) ? 1 : 0);
+                    var recognizedCount = meetingUsers.Sum(c => c.meetingUser.VoteRefId == null ? 0 : c.meetingUser.VoteRefId.Contains(myName) ? 1 : 0);
 
-                    numberOfEffectiveMeetings = listDocument.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0);
+                    notThereCount = meetingUsers.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0);
 
-                    var totalDevided = Math.Round(numberOfEffectiveMeetingsSum / (double)(count - numberOfEffectiveMeetings) * 100);
+                    var totalDevided = Math.Round(recognizedCount / (double)(count - notThereCount) * 100);
 
-                    r = totalDevided.ToString() != "NaN" ? totalDevided.ToString() : "0";
+                    result = totalDevided.ToString() != "NaN" ? totalDevided.ToString() : "0";
                 }
             }
             
-            _content = _content.Replace("[RECOGNIZEMYSELF]", r);
+            _content = _content.Replace("[RECOGNIZEMYSELF]", result);
 
             return _content;
 
@@ -511,11 +499,10 @@ namespace ManagmentLibrary.Repository.Helper
 
         public string WhoIRecognizedMost(int _participateId)
         {
-            var myName = _unitOfWorParticipantkMeeting.DoWork.List(c => c.ParticipateId == _participateId).Select(c => c.Participate.Name).FirstOrDefault();
+            var myName = _unitOfWorkParticipantMeeting.DoWork.List(c => c.ParticipateId == _participateId).Select(c => c.Participate.Name).FirstOrDefault();
 
             var count = 0;
 
-            var now = DateTime.UtcNow;
             using (Entity db = new Entity(ManageData.GetSqlConnectionString("Entity")))
             {
 
@@ -523,24 +510,24 @@ namespace ManagmentLibrary.Repository.Helper
                    .Where(h => !h.meeting.Status.Equals("CANCELLED") && h.meetingUser.SubmitDate != null && h.meeting.formId != null && h.meetingUser.ParticipateId == _participateId)
                    .Select(h => new { h.meeting, h.meetingUser }).ToList();
 
-                var listDocument = meetingTime.Select(c => new
+                var meetingUsers = meetingTime.Select(c => new
                 {
                     meetingUser = c.meetingUser
                 }).ToList();
 
-                count = listDocument != null ? listDocument.Count() : 0;
+                count = meetingUsers != null ? meetingUsers.Count() : 0;
 
                 if (count != 0)
                 {
                     // All vote lists are flattened into single names. Meetings with no votes
                     // contribute empty strings, which are filtered out next.
-                    var splitVotes = string.Join(";", listDocument.Select(c => c.meetingUser.VoteRefId)).Split(';');
+                    var splitVotes = string.Join(";", meetingUsers.Select(c => c.meetingUser.VoteRefId)).Split(';');
 
                     // The participant's own name and empty entries are excluded before ranking.
-                    var orderByMayour = splitVotes.GroupBy(c => c).Select(c => new { Key = c.Key, count = c.Count() }).Where(c => c.Key != myName && c.Key != "").OrderByDescending(c => c.count);
+                    var orderByVotes = splitVotes.GroupBy(c => c).Select(c => new { Key = c.Key, count = c.Count() }).Where(c => c.Key != myName && c.Key != "").OrderByDescending(c => c.count);
 
                     // Keeps every name tied with the top count.
-                    var WhoIRecognizedMost = orderByMayour.Where(c => c.Key != myName && c.count == orderByMayour.FirstOrDefault().count).Select(c => c.Key).ToList();
+                    var WhoIRecognizedMost = orderByVotes.Where(c => c.Key != myName && c.count == orderByVotes.FirstOrDefault().count).Select(c => c.Key).ToList();
 
                     var WhoIRecognizedMostString = string.Join(", ", WhoIRecognizedMost.Select(c => WebUtility.HtmlEncode(c)));
 
@@ -584,7 +571,7 @@ namespace ManagmentLibrary.Repository.Helper
 
             var count = 0;
 
-            var r = "";
+            var result = "";
 
             using (Entity db = new Entity(ManageData.GetSqlConnectionString("Entity")))
             {
@@ -595,28 +582,28 @@ namespace ManagmentLibrary.Repository.Helper
                    .Where(h => h.meeting.StartDate >= startDay && !h.meeting.Status.Equals("CANCELLED") && h.meetingUser.SubmitDate != null && h.meeting.formId != null && h.meeting.Organizer == _participateId)
                    .Select(h => new { h.meeting, h.meetingUser }).ToList();
 
-                var listDocument = meetingTime.Select(c => new
+                var meetingUsers = meetingTime.Select(c => new
                 {
                     meetingUser = c.meetingUser
 
                 }).ToList();
 
-                count = listDocument != null ? listDocument.Count() : 0;
+                count = meetingUsers != null ? meetingUsers.Count() : 0;
 
                 if (count != 0)
                 {
 
-                    var IsMeetingStartOnTimeAnswer = listDocument.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0);
+                    var notThereCount = meetingUsers.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0);
 
-                    var numberOfEffectiveMeetings = listDocument.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("Yes") ? 1 : 0);
+                    var startedOnTimeCount = meetingUsers.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("Yes") ? 1 : 0);
 
 
-                    var WhoIRecognizedMost = Math.Round(numberOfEffectiveMeetings / ((double)count - IsMeetingStartOnTimeAnswer) * 100);
+                    var startOnTimePercentage = Math.Round(startedOnTimeCount / ((double)count - notThereCount) * 100);
 
-                    r = WhoIRecognizedMost.ToString() != "NaN" ? WhoIRecognizedMost.ToString() : "0";
+                    result = startOnTimePercentage.ToString() != "NaN" ? startOnTimePercentage.ToString() : "0";
                 }
             }
-            return r;
+            return result;
         }
         /// <summary>
         /// Percent of Yes effectiveness answers over non-absent submitted answers, in non-cancelled
@@ -626,9 +613,9 @@ namespace ManagmentLibrary.Repository.Helper
         {
             var startDay = DateTime.Today.AddMonths(-2);
 
-            var WhoIRecognized = 0d;
+            var whatTheyNeeded = 0d;
 
-            var r = "";
+            var result = "";
 
             using (Entity db = new Entity(ManageData.GetSqlConnectionString("Entity")))
             {
@@ -638,30 +625,30 @@ namespace ManagmentLibrary.Repository.Helper
                       .Where(h => h.meeting.StartDate >= startDay && !h.meeting.Status.Equals("CANCELLED") && h.meetingUser.SubmitDate != null && h.meeting.isFewParticpants!=true && h.meeting.formId != null)
                       .Select(h => new { h.meeting, h.meetingUser }).Distinct().ToList();
 
-                var listDocument = meetingTime.Select(c => new
+                var meetingUsers = meetingTime.Select(c => new
                 {
                     meetingUser = c.meetingUser
                 }).ToList();
 
-                if ((listDocument != null ? listDocument.Count : 0) != 0)
+                if ((meetingUsers != null ? meetingUsers.Count : 0) != 0)
                 {
-                    var count = listDocument.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0);
+                    var notThereCount = meetingUsers.Sum(c => c.meetingUser.IsMeetingStartOnTimeAnswer == null ? 0 : c.meetingUser.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0);
 
-                    var numberOfEffectiveMeetings = listDocument.Sum(c => c.meetingUser.EffectiveMeetingAnswer == null ? 0 : c.meetingUser.EffectiveMeetingAnswer.Equals("Yes") ? 1 : 0);
+                    var gotWhatTheyNeedCount = meetingUsers.Sum(c => c.meetingUser.EffectiveMeetingAnswer == null ? 0 : c.meetingUser.EffectiveMeetingAnswer.Equals("Yes") ? 1 : 0);
 
-                    var submittedCount = listDocument.Sum(c => c.meetingUser.SubmitDate.HasValue ? 1 : 0);
+                    var submittedCount = meetingUsers.Sum(c => c.meetingUser.SubmitDate.HasValue ? 1 : 0);
 
-                    var WhoIRecognizedMost = Math.Round(numberOfEffectiveMeetings / ((double)submittedCount - count) * 100);
+                    var whatTheyNeededPercentage = Math.Round(gotWhatTheyNeedCount / ((double)submittedCount - notThereCount) * 100);
 
                     // A 0/0 result is NaN, which maps to 0 here, and the string check below
                     // repeats the same guard.
-                    WhoIRecognized = WhoIRecognizedMost.ToString() != "NaN" ? WhoIRecognizedMost : 0;
+                    whatTheyNeeded = whatTheyNeededPercentage.ToString() != "NaN" ? whatTheyNeededPercentage : 0;
 
-                    r = WhoIRecognized.ToString() != "NaN" ? WhoIRecognized.ToString() : "0";
+                    result = whatTheyNeeded.ToString() != "NaN" ? whatTheyNeeded.ToString() : "0";
                 }
             }
             
-            return r;
+            return result;
         }
        
 
