@@ -75,7 +75,7 @@ namespace Portals.Models
 
         void AddStreak(MeetingUser meetingParticpate,streaksType type,int Value)
         {
-            Streak Streak = new Streak
+            Streak streak = new Streak
             {
                 Description = type.ToString(),
                 isActive = true,
@@ -85,7 +85,7 @@ namespace Portals.Models
                 TypeId = (int)type,
                 Value = Value
             };
-            _unitOfWork.DoWork.Add(Streak);
+            _unitOfWork.DoWork.Add(streak);
             _unitOfWork.SaveResult(); 
         }
 

@@ -224,7 +224,7 @@ namespace Portals.Models.Tests
             var streak = new ManageStreak();
             MeetingUser Answer(int meetingId, bool submitted)
             {
-                return new MeetingUser() { MeetingId = meetingId, ParticipateId = 7, SubmitDate = submitted ? DateTime.Now : (DateTime?)null, IsMeetingStartOnTimeAnswer = submitted ? "Yes" : null, VoteResult = 1 };
+                return new MeetingUser() { MeetingId = meetingId, ParticipateId = 7, SubmitDate = submitted ? DateTime.Now : null, IsMeetingStartOnTimeAnswer = submitted ? "Yes" : null, VoteResult = 1 };
             }
 
             streak.Build(new List<MeetingUser>() { Answer(1, true) }, true);

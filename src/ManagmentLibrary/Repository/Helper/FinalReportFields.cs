@@ -289,10 +289,10 @@ namespace ManagmentLibrary.Repository.Helper
         {
             var earlierDate = DateTime.Today.AddMonths(-2);
 
-            int CountLeaded = 0;
-            int CountStarted = 0;
-            int CountInvitedCounter = 0;
-            int CountInvitedSumStarted = 0;
+            int leadNotThere = 0;
+            int leadGotWhatTheyNeed = 0;
+            int inviteeNotThere = 0;
+            int inviteeGotWhatTheyNeed = 0;
             int leadCounter = 0;
             int inviteeCounter = 0;
             using (Entity db = new Entity(ManageData.GetSqlConnectionString("Entity")))
@@ -310,9 +310,9 @@ namespace ManagmentLibrary.Repository.Helper
                     // This is one query per meeting.
                     var totalThatMeeting = _unitOfWorkParticipantMeeting.DoWork.List(c => c.MeetingId == item.meeting.Id).ToList();
 
-                    CountLeaded += totalThatMeeting.Select(c => c.IsMeetingStartOnTimeAnswer != null && c.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0).Sum();
+                    leadNotThere += totalThatMeeting.Select(c => c.IsMeetingStartOnTimeAnswer != null && c.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0).Sum();
 
-                    CountStarted += totalThatMeeting.Select(c => c.EffectiveMeetingAnswer != null && c.EffectiveMeetingAnswer.Equals("Yes") ? 1 : 0).Sum();
+                    leadGotWhatTheyNeed += totalThatMeeting.Select(c => c.EffectiveMeetingAnswer != null && c.EffectiveMeetingAnswer.Equals("Yes") ? 1 : 0).Sum();
 
                     // Only submitted rows count toward the denominator.
                     leadCounter += totalThatMeeting.Select(c => c.SubmitDate.HasValue ? 1 : 0).Sum();                 
@@ -322,16 +322,16 @@ namespace ManagmentLibrary.Repository.Helper
                 {
                     var totalThatMeeting = _unitOfWorkParticipantMeeting.DoWork.List(c => c.MeetingId == item.meeting.Id).ToList();
 
-                    CountInvitedCounter += totalThatMeeting.Select(c => c.IsMeetingStartOnTimeAnswer != null && c.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0).Sum();
+                    inviteeNotThere += totalThatMeeting.Select(c => c.IsMeetingStartOnTimeAnswer != null && c.IsMeetingStartOnTimeAnswer.Equals("I wasn't there") ? 1 : 0).Sum();
 
-                    CountInvitedSumStarted += totalThatMeeting.Select(c => c.EffectiveMeetingAnswer != null && c.EffectiveMeetingAnswer.Equals("Yes") ? 1 : 0).Sum();
+                    inviteeGotWhatTheyNeed += totalThatMeeting.Select(c => c.EffectiveMeetingAnswer != null && c.EffectiveMeetingAnswer.Equals("Yes") ? 1 : 0).Sum();
 
                     inviteeCounter += totalThatMeeting.Select(c => c.SubmitDate.HasValue ? 1 : 0).Sum();
 
                 }
 
-                var lead = (CountStarted / (double)(leadCounter - CountLeaded)) * 100;
-                var invitee = (CountInvitedSumStarted / (double)(inviteeCounter - CountInvitedCounter)) * 100;
+                var lead = (leadGotWhatTheyNeed / (double)(leadCounter - leadNotThere)) * 100;
+                var invitee = (inviteeGotWhatTheyNeed / (double)(inviteeCounter - inviteeNotThere)) * 100;
 
                 var leadString =Math.Round(lead).ToString() != "NaN" ? Math.Round(lead).ToString() : "0";
                 var inviteeString = Math.Round(invitee).ToString() != "NaN" ? Math.Round(invitee).ToString() : "0";
