@@ -580,9 +580,9 @@ namespace Portals.Models
         {
             var Meeting = this._unitOfWork.DoWork.FirstOrDefault(c => c.formId == formId);
             var MeetingUserandScore = this._ParticipateMeetingunitOfWork.DoWork.List(c => c.MeetingId == Meeting.Id);
-            var IsAllParticpantSubmittedScore = MeetingUserandScore.Where(c => c.SubmitDate.HasValue).Count();
+            var SubmittedParticipates = MeetingUserandScore.Where(c => c.SubmitDate.HasValue).Count();
 
-            return (MeetingUserandScore.Count() == IsAllParticpantSubmittedScore);
+            return (MeetingUserandScore.Count() == SubmittedParticipates);
         }
         public bool IsFinalReportNotSent(string formId)
         {

@@ -233,7 +233,7 @@ namespace ManagmentLibrary.Repository.Helper
         {
             var earlierDate = DateTime.Today.AddMonths(-2);
 
-            int CountLeaded = 0, CountStarted = 0, CountInvitedCounter = 0, CountInvitedSumStarted = 0, leadCounter = 0, inviteeCounter = 0;
+            int leadEffective = 0, leadNotEffective = 0, inviteeEffective = 0, inviteeNotEffective = 0, leadCounter = 0, inviteeCounter = 0;
             using (Entity db = new Entity(ManageData.GetSqlConnectionString("Entity")))
             {
                 var meetingTime = db.Meetings.Join(db.MeetingUsers, meeting => meeting.Id, meetingUser => meetingUser.MeetingId, (meeting, meetingUser) => new { meeting, meetingUser })
@@ -255,15 +255,15 @@ namespace ManagmentLibrary.Repository.Helper
                         {
                             leadCounter += 1;
 
-                            CountLeaded = CountLeaded + (row.meetingUser.MeetingScore> 6.0M  ? 1 : 0);
-                            CountStarted = CountStarted + (row.meetingUser.MeetingScore <7.0M ? 1 : 0);
+                            leadEffective = leadEffective + (row.meetingUser.MeetingScore> 6.0M  ? 1 : 0);
+                            leadNotEffective = leadNotEffective + (row.meetingUser.MeetingScore <7.0M ? 1 : 0);
                         }
                         else
                         {
                             inviteeCounter += 1;
 
-                            CountInvitedCounter = CountInvitedCounter + (row.meetingUser.MeetingScore > 6.0M  ? 1 : 0);
-                            CountInvitedSumStarted = CountInvitedSumStarted + (row.meetingUser.MeetingScore < 7.0M  ? 1 : 0);
+                            inviteeEffective = inviteeEffective + (row.meetingUser.MeetingScore > 6.0M  ? 1 : 0);
+                            inviteeNotEffective = inviteeNotEffective + (row.meetingUser.MeetingScore < 7.0M  ? 1 : 0);
 
                         }
                     }
@@ -272,8 +272,8 @@ namespace ManagmentLibrary.Repository.Helper
 
             // With no led or invited meetings the division is 0/0.0, which is NaN. That case is
             // rendered as "0" below.
-            var lead = Math.Round((CountLeaded / (double)leadCounter) * 100);
-            var invitee = Math.Round((CountInvitedCounter / (double)inviteeCounter) * 100);
+            var lead = Math.Round((leadEffective / (double)leadCounter) * 100);
+            var invitee = Math.Round((inviteeEffective / (double)inviteeCounter) * 100);
 
             var leadString = lead.ToString() != "NaN" ? lead.ToString() : "0";
             var inviteeString = invitee.ToString() != "NaN" ? invitee.ToString() : "0";
